@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+
+namespace Alnetor.Core.DataTransferObjects.Onboarding.AppDictionaries
+{
+    /// <summary>
+    /// Gender settings
+    /// </summary>
+    /// <seealso cref="IAppDictionaryBase" />
+    public class Gender : AppDictionaryBase, IAppDictionaryBase
+    {
+      
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alnetor.Core.DataTransferObjects.Onboarding.AppDictionaries
+{
+    /// <seealso cref="Alnetor.Core.DataTransferObjects.Onboarding.AppDictionaries.AppDictionaryBase" />
+    public class GroupStatus : AppDictionaryBase
+    {
+    }
+}

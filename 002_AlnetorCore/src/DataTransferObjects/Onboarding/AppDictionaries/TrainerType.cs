@@ -1,0 +1,9 @@
+namespace Alnetor.Core.DataTransferObjects.Onboarding.AppDictionaries
+{
+    /// <summary>
+    /// Lookup list entry that only carries what AppDictionaryBase defines.
+    /// </summary>
+    public class TrainerType : AppDictionaryBase  
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Alnetor.Core.Database.Models.ScreenDefinitions
+{
+    /// <summary>
+    /// A named category of screens.
+    /// </summary>
+    public interface IScreenCategory : IDbModelsBase
+    {
+        string Name { get; set; }
+    }
+}

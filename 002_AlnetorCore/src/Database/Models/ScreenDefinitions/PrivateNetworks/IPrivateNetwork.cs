@@ -1,0 +1,10 @@
+namespace Alnetor.Core.Database.Models.ScreenDefinitions.PrivateNetworks
+{
+    /// <summary>
+    /// A named private network whose screen fields are defined separately.
+    /// </summary>
+    public interface IPrivateNetwork : IDbModelsBase
+    {        
+        string Name { get; set; }
+    }    
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Alnetor.Core.UiTemplates.Alert
+{
+    /// <summary>
+    /// State of an alert the view binds to; the callback receives the clicked button index.
+    /// </summary>
+    public interface IAlertDialog
+    {
+        string AlertText { get; set; }
+        string[] AlertButtons { get; set; }
+        Action<int> ButtonClickedCallback { get; set; }
+        string AlertTitle { get; set; }
+        bool Visible { get; set; }
+    }
+}

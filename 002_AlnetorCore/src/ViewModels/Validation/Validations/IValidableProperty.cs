@@ -1,0 +1,16 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+
+namespace Alnetor.Core.ViewModels.Validation.Validations
+{
+    public interface IValidableProperty<T> : INotifyPropertyChanged
+    {
+        bool IsValid { get; }
+        ObservableCollection<string> Errors { get; }
+        /// <summary>
+        /// Rules are added one at a time and checked when Validate runs.
+        /// </summary>
+        void AddValidation(ValidationRule<T> rule);
+        bool Validate();
+    }
+}
