@@ -37,7 +37,8 @@ namespace RENNOTIA.Mobile.HttpLib
                 AllowAutoRedirect = false,
                 UseProxy = true,
                 Proxy = WebRequest.DefaultWebProxy,
-                CookieContainer = cookieContainer
+                // The handler refuses null, so no cookies means a fresh, empty container.
+                CookieContainer = cookieContainer ?? new CookieContainer()
             };
 
             // The timeout is in milliseconds; 30000 gives a 30 second limit.

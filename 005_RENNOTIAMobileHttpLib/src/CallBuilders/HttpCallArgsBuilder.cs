@@ -9,12 +9,12 @@ namespace RENNOTIA.Mobile.HttpLib.CallBuilders
     /// </summary>
     public class HttpCallArgsBuilder
     {
-        public HttpCallArgsBuilder(string relativePath,
+        public HttpCallArgsBuilder(string endpoint,
             HttpCallType callType)
         {
             Arguments = new CallArguments()
             {
-                RelativePath = relativePath,
+                RelativePath = endpoint,
                 CallType = callType
             };
         }

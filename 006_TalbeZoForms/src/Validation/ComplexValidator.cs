@@ -1,4 +1,4 @@
-using TalbeZo.Forms.NCalc;
+using NCalc;
 using TalbeZo.Forms.Rules;
 using System;
 using System.Collections.Generic;

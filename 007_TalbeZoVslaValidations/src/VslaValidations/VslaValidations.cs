@@ -325,7 +325,7 @@ namespace TalbeZo.Vsla.Validations.VslaValidations
         public ValidityState ValidateDividendPaidThisCycle(ValidableField<T> validationObject)
         {
             validationObject.BuildValidations(new ValidationRuleRequired<T>() { ValidationError = new Error() { ErrorCode = ErrorCode.Invalid, ErrorMessage = Resources.DatasetDividendPaidThisCycle, Seveirity = Seveirity.Error } });
-            validationObject.BuildValidations(new ValidationRuleMustBeGreaterThanOrEqualToZero<T>() { ValidationError = new Error() { ErrorCode = ErrorCode.Invalid, ErrorMessage = Resources.DatasetExternalDebtsGreaterThanOrEqualToZero, Seveirity = Seveirity.Error } });
+            validationObject.BuildValidations(new ValidationRuleMustBeGreaterThanOrEqualToZero<T>() { ValidationError = new Error() { ErrorCode = ErrorCode.Invalid, ErrorMessage = Resources.DatasetDividendPaidThisCycleGreaterThanOrEqualToZero, Seveirity = Seveirity.Error } });
             return validationObject.Validate();
         }
 

@@ -1,0 +1,8 @@
+namespace TalbeZo.Forms.Rules
+{
+    public enum ValidationLevel
+    {
+        Error,
+        Warning
+    }
+}
