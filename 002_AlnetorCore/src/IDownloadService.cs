@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Alnetor.Core.DataTransferObjects.Onboarding;
 using Alnetor.Core.Database;
-using Alnetor.Core.Diagnostics;
 using RENNOTIA.Mobile.DatabaseLib;
 using System.Threading.Tasks;
 using Alnetor.Core.Constants;

@@ -1,7 +1,6 @@
 using System.Globalization;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Platform;
-using Alnetor.Core.Diagnostics;
 using TalbeZo.Forms.Validation;
 
 namespace Alnetor.Core

@@ -37,8 +37,8 @@ namespace Alnetor.Droid.Views
         /// <value>The dialogs.</value>
         public BindableDialogHolder Dialogs
         {
-            // _dialogs is never assigned, so every read builds a new holder.
-            get { return _dialogs ?? new BindableDialogHolder(this); }
+            // Built on first read, so the bound holder is the one that gets configured.
+            get { return _dialogs ?? (_dialogs = new BindableDialogHolder(this)); }
         }
 
         /// <summary>
@@ -96,8 +96,8 @@ namespace Alnetor.Droid.Views
         private bool _showPopupDialog;
 
         /// <summary>
-        /// _progressDialog must be assigned before this is set, otherwise it throws. The message
-        /// comes from the current DialogMessage.
+        /// _progressDialog is built in OnCreate, so this is set after it. The message comes from
+        /// the current DialogMessage.
         /// </summary>
         public bool ShowProgress
         {
@@ -164,6 +164,7 @@ namespace Alnetor.Droid.Views
         protected override void OnCreate(Bundle inState)
         {
             base.OnCreate(inState);
+            _progressDialog = new BindableProgress(this);
             Logger = Alnetor.Core.InversionOfControl.Ioc.Resolve<ILoggingService>();
 
             // The session is only restored when recreating with saved state, and only if a session

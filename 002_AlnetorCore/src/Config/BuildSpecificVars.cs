@@ -16,7 +16,7 @@ namespace Alnetor.Core.Config
         {
             get
             {
-                return "http://mis.portal.example:8006/";
+                return System.Environment.GetEnvironmentVariable("ALNETOR_ROOT_URL") ?? "http://mis.portal.example:8006/";
             }
         }
 

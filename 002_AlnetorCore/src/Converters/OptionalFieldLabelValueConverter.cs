@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using MvvmCross.Platform.Converters;
-using TalbeZo.Vsla.Validations.ValidableField.ValidationInfo;
+using static TalbeZo.Vsla.Validations.ValidableField.ValidationInfo;
 
 namespace Alnetor.Core.Converters
 {

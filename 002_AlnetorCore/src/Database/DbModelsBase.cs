@@ -1,6 +1,5 @@
 using System;
 using Alnetor.Core.Database.Attributes;
-using Alnetor.Core.Localization;
 using Newtonsoft.Json;
 using Alnetor.Core.Database.Models.SavingsGroups;
 using Alnetor.Core.Services.Json;

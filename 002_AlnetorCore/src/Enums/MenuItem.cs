@@ -10,6 +10,10 @@ namespace Alnetor.Core.Enums
         ViewDataset,
         AddDataset,
         ViewPerformanceRport,
-        None
+        None,
+        StartSurvey = AddDataset,
+        ADD_DATASET = AddDataset,
+        ViewSavingsGroupDataset = ViewDataset,
+        ViewPerformanceReport = ViewPerformanceRport
     }
 }

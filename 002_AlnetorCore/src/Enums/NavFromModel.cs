@@ -11,5 +11,7 @@ namespace Alnetor.Core.Enums
         NewGroup,
         AddDataset,
         Sync,
+        GroupRegistration = NewGroup,
+        AddEditGroup = GroupList,
     }
 }

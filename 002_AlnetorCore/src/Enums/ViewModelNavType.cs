@@ -6,6 +6,12 @@ namespace Alnetor.Core.Enums
     public enum ViewModelNavType
     {
         New=1,
-        Edit
+        Edit,
+        UserSearch,
+        ProgressNav,
+        Add = New,
+        Create = New,
+        NewItemFromDashboard = New,
+        DetailsFromList = Edit
     }
 }

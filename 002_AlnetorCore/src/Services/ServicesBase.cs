@@ -2,17 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using RENNOTIA.Mobile.DatabaseLib.Logging;
 using Alnetor.Core.Database;
-using Alnetor.Core.Database.Models.Profile;
 using MvvmCross.Platform;
 using Alnetor.Core.Services.Database;
 using Alnetor.Core.Services.Logging;
-using APInterfaces.Enums;
-using RENNOTIA.Mobile.DatabaseLib.Criteria;
 using Alnetor.Core.Database.Models;
 using Alnetor.Core.InversionOfControl;
 using RENNOTIA.Mobile.HttpLib;
 using RENNOTIA.Mobile.HttpLib.Helpers;
-using Alnetor.Core.Database.Models.FeatureAccess;
 
 namespace Alnetor.Core.Services
 {

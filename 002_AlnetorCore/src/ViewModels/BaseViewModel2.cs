@@ -5,6 +5,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using TalbeZo.Forms.Validation;
 using TalbeZo.Vsla.Validations.Validations;
+using Error = TalbeZo.Vsla.Validations.Validations.Error;
 using System.Reflection;
 using System.Collections;
 using System.Globalization;

@@ -12,17 +12,12 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Droid.BindingContext;
 using MvvmCross.Platform;
 using Alnetor.Core;
-using Alnetor.Core.AppExtensions;
-using Alnetor.Core.Arguments;
 using Alnetor.Core.Database.Models.Trainers;
 using Alnetor.Core.Enums;
-using Alnetor.Core.FormValidation;
 using Alnetor.Core.Services.OnBoarding.Users;
-using Alnetor.Core.ViewModels.BaseViewModels;
 using Alnetor.Core.ViewModels.DatasetManipulation;
-using Alnetor.Droid.Views.DataCollection;
 using Alnetor.Droid.Views.UiComponents;
-using Alnetor.Droid.Views.UiComponents.DatePickerFragment;
+using static Alnetor.Droid.Views.UiComponents.DatePickerFragment;
 
 namespace Alnetor.Droid.Views.DatasetManipulation
 {
@@ -220,7 +215,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
                 ShowErrors(DatasetViewModel.ValidationErrors[AppResources.CycleData]);
             // Setting up the views and bindings must not count as a user edit, so the dirty flag
             // is cleared last.
-            ViewModel.IsDirty = false;
+            DatasetViewModel.IsDirty = false;
          return layout;
         }
 

@@ -6,7 +6,6 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Support.V4.Content;
 using Android.Text;
-using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
 using MvvmCross.Binding.Droid.Views;

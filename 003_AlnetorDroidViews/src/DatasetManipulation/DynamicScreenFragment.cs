@@ -263,7 +263,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
 
             // fieldIndex is captured by the binding expression, so UiComponents must keep the
             // order it had when the screen was built.
-            _bindingSet.Bind(txtLabel).To(vm =>vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition.Label).WithConversion(optionalValueConverter);
+            _bindingSet.Bind(txtLabel).To(vm =>vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition).WithConversion(optionalValueConverter);
 
             _bindingSet.Bind(editText).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.Value);
 
@@ -285,7 +285,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
             ShowPreviousData(previousDataView, field, fieldIndex);
             
             
-            _bindingSet.Bind(txtLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition.Label).WithConversion(optionalValueConverter);
+            _bindingSet.Bind(txtLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition).WithConversion(optionalValueConverter);
 
             _bindingSet.Bind(editText).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.Value);
 
@@ -359,7 +359,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
             // single-choice fields use one handler.
             txtValue.Tag = fieldIndex;
 
-            _bindingSet.Bind(txtLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition.Label).WithConversion(optionalValueConverter);
+            _bindingSet.Bind(txtLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition).WithConversion(optionalValueConverter);
 
             _bindingSet.Bind(txtValue).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.Value);
 
@@ -386,7 +386,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
             // No single input view exists here. The label alone carries the errors.
             FormFields.Add(new AndroidFormField(key, null, txtFieldLabel));
 
-            _bindingSet.Bind(txtFieldLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition.Label).WithConversion(optionalValueConverter);
+            _bindingSet.Bind(txtFieldLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition).WithConversion(optionalValueConverter);
 
             var optionList = DatasetViewModel.DfScreensContent[_screenIndex].UiComponents[fieldIndex].OptionList;
 
@@ -531,7 +531,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
 
             txtValue.Tag = fieldIndex;
 
-            _bindingSet.Bind(txtLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition.Label).WithConversion(optionalValueConverter);
+            _bindingSet.Bind(txtLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition).WithConversion(optionalValueConverter);
 
             _bindingSet.Bind(txtValue).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.Value);
 
@@ -555,7 +555,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
 
             var radioGroup = (MvxAppCompatRadioGroup) radioChoiceField.GetChildAt(1);
 
-            _bindingSet.Bind(txtFieldLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition.Label).WithConversion(optionalValueConverter);
+            _bindingSet.Bind(txtFieldLabel).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].Value.ValidationInfo.FieldValidationDefinition).WithConversion(optionalValueConverter);
 
             _bindingSet.Bind(radioGroup).For(v => v.ItemsSource).To(vm => vm.DfScreensContent[_screenIndex].UiComponents[fieldIndex].OptionList);
 
@@ -571,6 +571,24 @@ namespace Alnetor.Droid.Views.DatasetManipulation
             foreach (var radio in _radios)
             {
                 SetupFieldRadioButtons(radio.Key, radio.Value);
+            }
+        }
+
+        /// <summary>
+        /// Tags each button of the group with the field's index, hooks its click, and checks the
+        /// button of the field's selected option.
+        /// </summary>
+        private void SetupFieldRadioButtons(DataFieldHolder field, MvxAppCompatRadioGroup radioGroup)
+        {
+            var fieldIndex = GetFieldIndex(field);
+            var component = DatasetViewModel.DfScreensContent[_screenIndex].UiComponents[fieldIndex];
+            var selectedName = GetOptionName(component.SelectedOptionId.ToString(), component.OptionList);
+            for (var i = 0; i < radioGroup.ChildCount; i++)
+            {
+                var radioButton = (RadioButton) radioGroup.GetChildAt(i);
+                radioButton.Tag = fieldIndex;
+                radioButton.Click += RadioButtonOnClick;
+                radioButton.Checked = radioButton.Text == selectedName;
             }
         }
 

@@ -69,7 +69,7 @@ namespace Alnetor.Droid.Views.OnBoarding
 
 
 		/// <summary>
-		/// Swaps this fragment for the trainer list in main_content, sharing the same
+		/// Swaps this fragment for the trainer list in main_content_frame, sharing the same
 		/// LoginViewModel.
 		/// </summary>
 		public void ReturnTrainers()
@@ -81,7 +81,7 @@ namespace Alnetor.Droid.Views.OnBoarding
 			};
 
 			var transaction = FragmentManager.BeginTransaction();
-			transaction.Replace(Resource.Id.main_content, content, "MainContentFragmentTag");
+			transaction.Replace(Resource.Id.main_content_frame, content, "MainContentFragmentTag");
 
 			transaction.Commit(); 
 		}

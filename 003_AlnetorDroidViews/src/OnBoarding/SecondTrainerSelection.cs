@@ -1,3 +1,4 @@
+using Android.Content;
 using Android.OS;
 using Android.Support.V4.App;
 using Android.Views;

@@ -13,12 +13,9 @@ using Alnetor.Core;
 using Alnetor.Core.Database.Models.SavingsGroups;
 using Alnetor.Core.ViewModels.SavingsGroups;
 using Alnetor.Core.Database.Models.SavingsGroups.Interfaces;
-using Alnetor.Droid.PlatformSpecific.Helpers.KeyboardEdf;
 using Alnetor.Droid.Services.Analytics;
 using Alnetor.Droid.Views.CustomComponents.CoreDialogs;
-using Alnetor.Droid.Views.CustomComponents.Services;
 using Alnetor.Droid.Views.OnBoarding.Dashboard;
-using TalbeZo.Forms.Controls.Views;
 using MvvmCross.Droid.Support.V4;
 
 namespace Alnetor.Droid.Views.SavingsGroups

@@ -7,12 +7,8 @@ using MvvmCross.Binding.Droid.BindingContext;
 using Alnetor.Core;
 using Alnetor.Core.Database.Models.SavingsGroups;
 using Alnetor.Core.ViewModels.SavingsGroups;
-using Alnetor.Droid.PlatformSpecific.Utility;
 using Alnetor.Droid.Views.DatasetManipulation;
 using Alnetor.Droid.Views.Reports;
-using Alnetor.Droid.Views.Reports.SavingsGroups;
-using Alnetor.Droid.Views.SavingsGroups.LoanManipulation;
-using Alnetor.Droid.Views.SavingsGroups.Transactions;
 using MvvmCross.Droid.Support.V4;
 
 namespace Alnetor.Droid.Views.SavingsGroups

@@ -6,6 +6,8 @@ namespace Alnetor.Core.Enums.SavingsGroups
     public enum LocationCaptureMode
     {
         Manual,
-        Automatic
+        Automatic,
+        ManualCapture = Manual,
+        GpsCapture = Automatic
     }
 }

@@ -9,6 +9,8 @@ namespace Alnetor.Core.Enums.Screens
         Mdf = 1,
         Ndf = 2,
         Sdf = 3,
-        Udf = 4
+        Udf = 4,
+        Network = Ndf,
+        Pn = Ndf
     }
 }

@@ -23,6 +23,10 @@ namespace Alnetor.Core.Enums.Syncing
 
         //The system finished its syncing operation after ALL data that needed syncing
         // had arrived from the server (If the syncing was incremental)
-        SyncingCompleted
+        SyncingCompleted,
+
+        Syncing = SyncingInProgress,
+
+        Success = SyncingSucceeded
     }
 }

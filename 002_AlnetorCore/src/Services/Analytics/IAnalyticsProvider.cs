@@ -7,7 +7,7 @@ namespace Alnetor.Core.Services.Analytics
     /// </summary>
     public interface IAnalyticsProvider
     {
-        void LogEvent(string name, Dictionary<string, double> parameters);
+        void LogEvent(string name, Dictionary<string, double> parameters = null);
         void StartTimer(string tag);
         void StopTimer(string tag, string parameter);
     }

@@ -3,7 +3,6 @@ namespace Alnetor.Core.Services.Database
     #region Usings
 
     using Database;
-    using Database.Sync.NegativeId;
     using InversionOfControl;
     using Logging;
     using System;
@@ -202,7 +201,7 @@ namespace Alnetor.Core.Services.Database
             {
                 // This dispatches to the generic Delete using the record's runtime type, so the
                 // type's AppWideRecordAttribute is honoured.
-                return (bool) typeof(DatabaseService).GetMethod("Delete").MakeGenericMethod(record.GetType()).Invoke(DatabaseService, new object[] {record, sourceLineNumber, sourceFilePath});
+                return (bool) typeof(DatabaseService).GetMethods().Single(m => m.Name == "Delete" && m.IsGenericMethod).MakeGenericMethod(record.GetType()).Invoke(DatabaseService, new object[] {record, sourceLineNumber, sourceFilePath});
             }
             catch (Exception e)
             {
@@ -294,7 +293,7 @@ namespace Alnetor.Core.Services.Database
         {
             // The generic Save is invoked with the model's runtime type, not its static type
             // object, so the generic constraints are checked against the actual model class.
-            return Resolver.Resolve<IDatabaseService>().GetType().GetMethod("Save").MakeGenericMethod(model.GetType()).Invoke(this, new object[] { model, sourceLineNumber, sourceFilePath });
+            return Resolver.Resolve<IDatabaseService>().GetType().GetMethods().Single(m => m.Name == "Save" && m.IsGenericMethod).MakeGenericMethod(model.GetType()).Invoke(this, new object[] { model, sourceLineNumber, sourceFilePath });
         }
 
         public async Task<TModel> SaveAsync<TModel>(
@@ -359,7 +358,7 @@ namespace Alnetor.Core.Services.Database
         /// <summary>
         /// Runs a given action in the transaction
         /// </summary>
-        public async Task RunInTransactionAsync(Action action)
+        public async Task RunInTransactionAsync(Func<Task> action)
         {
             try
             {
@@ -419,7 +418,7 @@ namespace Alnetor.Core.Services.Database
         {
             // The generic result is rebuilt as a List of ModelBase through GetTypedList. Every
             // element must be castable to ModelBase or the cast throws.
-            var result = typeof(DatabaseService).GetMethod("GetMany").MakeGenericMethod(modelType).Invoke(this, new object[] { criteriaBuilder, flags, sourceLineNumber, sourceFilePath });
+            var result = typeof(DatabaseService).GetMethods().Single(m => m.Name == "GetMany" && m.IsGenericMethod).MakeGenericMethod(modelType).Invoke(this, new object[] { criteriaBuilder, flags, sourceLineNumber, sourceFilePath });
             return GetTypedList<ModelBase>(result);
         }
 
@@ -429,7 +428,7 @@ namespace Alnetor.Core.Services.Database
             [CallerFilePath] string sourceFilePath = ""
         )
         {
-            var result = (IDbModelsBase) typeof(DatabaseService).GetMethod("GetSingle").MakeGenericMethod(type).Invoke(DatabaseService, new object[] { criteriaBuilder, flags, sourceLineNumber, sourceFilePath });
+            var result = (IDbModelsBase) typeof(DatabaseService).GetMethods().Single(m => m.Name == "GetSingle" && m.IsGenericMethod).MakeGenericMethod(type).Invoke(DatabaseService, new object[] { criteriaBuilder, flags, sourceLineNumber, sourceFilePath });
             return result;
         }
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Alnetor.Core.Database;
 using SQLite.Net.Async;
 
 namespace Alnetor.Core.Services.Database
@@ -71,7 +72,7 @@ namespace Alnetor.Core.Services.Database
         // Parameters:
         //   action:
         //     A function that will execute within a transaction.
-        Task RunInTransactionAsync(Action action);
+        Task RunInTransactionAsync(Func<Task> action);
 
         /// <summary>
         /// Runs raw SQL and returns an int result.

@@ -20,7 +20,7 @@ namespace Alnetor.Core.Services.Location
 
         bool IsGeolocationAvailable { get; set; }
 
-        Task<object> StartListeningAsync(int locationSearchTimeOut, int v);
+        Task<object> StartListeningAsync(int locationSearchTimeOut, int v = 0);
 
         Task StopListeningAsync();
     }

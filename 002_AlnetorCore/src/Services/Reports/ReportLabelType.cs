@@ -7,6 +7,9 @@ namespace Alnetor.Core.Services.Reports
     {
         Normal = 0,
         SectionHeader,
-        Header
+        Header,
+        CategoryAverage,
+        Category = Header,
+        CategorySummary = SectionHeader
     }
 }

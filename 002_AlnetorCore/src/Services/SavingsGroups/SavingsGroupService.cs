@@ -1,18 +1,16 @@
 namespace Alnetor.Core.Services.SavingsGroups
 {
-    using Base;
     using RENNOTIA.Mobile.DatabaseLib.Enums;
     using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
     using System;
     using System.Linq;
+    using Syncing;
     using Syncing.DownSync;
-    using Database.Models.SavingsGroups;
+    using Alnetor.Core.Database.Models.SavingsGroups;
     using System.Collections.Generic;
     using Syncing.UpSync;
     using System.Threading.Tasks;
-    using Database.IServices;
     using Alnetor.Core.Database.Models.SavingsGroups.Interfaces;
-    using Alnetor.Core.Services.Getaway.API.EF.Integrity;
     using DataTransferObjects.Onboarding;
     using DataTransferObjects.SavingsGroups;
     using Alnetor.Core.Services.Database.Persistance;
@@ -24,6 +22,8 @@ namespace Alnetor.Core.Services.SavingsGroups
     using MvvmCross.Platform;
     using Database;
     using Settings;
+    using Alnetor.Core.Database;
+    using Alnetor.Core.Database.Models.Settings;
     using PlatformFunctionality;
     using Enums;
     using Logging;
@@ -33,7 +33,7 @@ namespace Alnetor.Core.Services.SavingsGroups
     {
         public async Task DownloadDataAsync()
         {
-            await Resolver.Resolve<ISyncService>().DownloadByEntityAsync<SavingsGroupsDto, SavingsGroup>();
+            await Resolver.Resolve<ISyncService>().DownloadAsync<SavingsGroupsDto, SavingsGroup>(this, null);
         }
         public async Task SaveAsync(SavingsGroup group, bool isServerRecord = false)
         {

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Diagnostics;
 using Alnetor.Core.Services.Models;
 
-namespace Alnetor.Core.Services.Services
+namespace Alnetor.Core.Services
 {
     public class ProfilerService : IDisposable
     {

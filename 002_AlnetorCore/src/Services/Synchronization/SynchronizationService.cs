@@ -2,16 +2,13 @@ using System;
 using System.Threading.Tasks;
 using Alnetor.Core.DataTransferObjects.Onboarding.Login;
 using Alnetor.Core.Enums;
-using Alnetor.Core.Enums.Login;
 using Alnetor.Core.Extensions;
 using Alnetor.Core.InversionOfControl;
-using Alnetor.Core.Services.OnBoarding.Trainers;
 using Alnetor.Core.Services.OnBoarding.Users;
 using Alnetor.Core.Services.PlatformFunctionality;
 using Alnetor.Core.Services.Syncing.UpSync;
 using Alnetor.Core.Services.Synchronization.Download;
 using Alnetor.Core.Services.Synchronization.Upload;
-using Alnetor.Core.ViewModels.Base;
 using System.Collections.Generic;
 
 namespace Alnetor.Core.Services.Synchronization
@@ -21,8 +18,8 @@ namespace Alnetor.Core.Services.Synchronization
     {
         public static bool IsSyncing { get; private set; }
         public bool SynchronizationInProgress { get; private set; }
-        private IDownloadService DownloadService = Ioc.Resolve<IDownloadService>();
-        private IUploadService _uploadService = Ioc.Resolve<IUploadService>();
+        private Alnetor.Core.Services.Synchronization.Download.IDownloadService DownloadService = Ioc.Resolve<Alnetor.Core.Services.Synchronization.Download.IDownloadService>();
+        private Alnetor.Core.Services.Synchronization.Upload.IUploadService _uploadService = Ioc.Resolve<Alnetor.Core.Services.Synchronization.Upload.IUploadService>();
 
         /// <inheritdoc />
         public async Task<List<SyncRecordInfo>> SynchronizeAsync(bool doUpload = true)

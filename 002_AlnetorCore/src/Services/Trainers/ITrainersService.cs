@@ -25,7 +25,7 @@ namespace Alnetor.Core.Services.Trainers
         /// </summary>
         bool NoTrainersExist { get; }
         Task<bool> GetTrainersAvailabilityAsync();
-        Task<List<Trainer>> GetAllTrainersByProjectAndUserId(bool showOnlyActive);
+        Task<List<Trainer>> GetAllTrainersByProjectAndUserId(bool showOnlyActive = false);
         Task<Trainer> GetTrainerById(int trainerId);
         /// <summary>
         /// Works only on the list passed in, with no database access.

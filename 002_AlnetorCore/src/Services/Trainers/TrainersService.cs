@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using AutoMapper;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
-using MvvmCross.Platform.Core;
 using MvvmCross.Platform.Exceptions;
 using MvvmCross.Platform.IoC;
 using Newtonsoft.Json;
@@ -27,18 +26,11 @@ using Alnetor.Core.DataTransferObjects.Onboarding;
 using Alnetor.Core.DataTransferObjects.Trainers;
 using Alnetor.Core.Services.Api;
 using Alnetor.Core.Services.Database.Persistance;
-using Alnetor.Core.Services.DataFileHandling;
 using Alnetor.Core.Services.Logging;
-using Alnetor.Core.Services.MobileSupport;
-using Alnetor.Core.Services.Notification;
-using Alnetor.Core.Services.Notification.Providers;
-using Alnetor.Core.Services.Onboarding;
 using Alnetor.Core.Services.OnBoarding.Users;
 using Alnetor.Core.Services.PlatformFunctionality;
 using Alnetor.Core.Services.Syncing;
 using Alnetor.Core.Services.Syncing.DownSync;
-using Alnetor.Core.State;
-using Alnetor.Core.State.DeviceSyncState;
 
 namespace Alnetor.Core.Services.Trainers
 {
@@ -101,6 +93,13 @@ namespace Alnetor.Core.Services.Trainers
 
 			this._downloadListeners.Add(listener);
 
+			return this;
+		}
+
+		public ITrainersService UnRegisterListener(ISyncStateListener listener)
+		{
+			var listenerId = listener.GetType().FullName.GetHashCode();
+			_downloadListeners.RemoveAll(l => l.GetType().FullName.GetHashCode() == listenerId);
 			return this;
 		}
 

@@ -1,4 +1,3 @@
-using Alnetor.Core.ViewModels.Base;
 
 
 namespace Alnetor.Core.Services.UserInterface

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using Alnetor.Core.Services.SavingsGroups;
 using Alnetor.Core.Database.Models.SavingsGroups.Interfaces;
 using Alnetor.Core.Services;
-using Alnetor.Core.Database.Models.Datasets.Interfaces;
 using Alnetor.Core.Extensions;
 using Alnetor.Core.Services.Logging;
 using Alnetor.Core.Helpers;

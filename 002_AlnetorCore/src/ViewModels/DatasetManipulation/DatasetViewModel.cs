@@ -10,13 +10,11 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation
 
     using DataTransferObjects.Onboarding.AppDictionaries;
     using Database;
-    using Database.Models.ETL;
     using Database.Models.SavingsGroups;
     using Database.Models.SavingsGroups.Interfaces;
     using Database.Models.ScreenDefinitions;
     using Database.Models.ScreenDefinitions.PrivateNetworks;
     using Database.Models.Trainers;
-    using Database.Models.TrainingManagement;
 
     using Enums;
     using Enums.OnBoarding;
@@ -35,7 +33,6 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation
     using Services.Analytics;
     using Services.Database;
     using Services.Database.Persistance;
-    using Services.DataSerialization;
     using Services.Logging;
     using Services.SavingsGroups;
     using Services.SavingsGroups.DatasetManipulation;
@@ -103,6 +100,27 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation
         /// the user's navigation source
         /// </summary>
         public NavFromModel NavFromModel { get; private set; }
+
+        /// <summary>
+        /// Navigation values for Init; the property names are Init's parameter names.
+        /// </summary>
+        public class NavParams
+        {
+            public NavParams(ViewModelNavType navmode, int groupIdOnServer, int cycleIdOnServer, int datasetIdOnServer, NavFromModel navFrom)
+            {
+                this.navmode = navmode;
+                this.groupIdOnServer = groupIdOnServer;
+                this.cycleIdOnServer = cycleIdOnServer;
+                this.datasetIdOnServer = datasetIdOnServer;
+                this.navFrom = navFrom;
+            }
+
+            public ViewModelNavType navmode { get; }
+            public int groupIdOnServer { get; }
+            public int cycleIdOnServer { get; }
+            public int datasetIdOnServer { get; }
+            public NavFromModel navFrom { get; }
+        }
 
         /// <summary>
         ///     Starts this instance.
@@ -989,7 +1007,7 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation
                 var data = this.DataFromScreen;
 
                 //save the dataset
-                data.GroupData[0].SystemStatus = (int)SystemStatus.Delete;
+                data.GroupData[0].SystemStatus = (int)SystemStatuses.Deleted;
                 var savedModels = await Mvx.Resolve<INestedObjectsSaverService>().SaveAsync(
                     new List<Cycle> { data },
                     this.SavingsGroup as SavingsGroup,
@@ -1018,7 +1036,7 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation
         {
             if (model.TableName.Equals(new Cycle().GetType().Name))
             {
-                model.SystemStatus = (int)SystemStatus.Update;
+                model.SystemStatus = (int)SystemStatuses.Ok;
                 return;
             }
 
@@ -1027,8 +1045,8 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation
                 model.IsDeleted = true;
             }
             model.SystemStatus = this.OpMode == OpMode.DELETE
-                ? (int)SystemStatus.Delete
-                : (int)SystemStatus.Update;
+                ? (int)SystemStatuses.Deleted
+                : (int)SystemStatuses.Ok;
         }
 
         /// <summary>

@@ -61,6 +61,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
         public double? Latitude { get; set; }
         public double? lat { get; set; }
         public double? lng { get; set; }
+        public event EventHandler ProgressTextChanged;
         public String ProgressText { get; set; }
         public Boolean ProgressVisible { get; set; }
         [JsonIgnore]
@@ -1113,7 +1114,8 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
         public enum ScreenStateOptions
         {
             OpenedDeviceLocationSettings,
-            AutoGPSStarted
+            AutoGPSStarted,
+            TrainersReloaded
         }
         #endregion
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using MvvmCross.Core.Navigation;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using Newtonsoft.Json;
@@ -26,9 +25,8 @@ using Alnetor.Core.Services.Reports;
 using Alnetor.Core.Services.Syncing;
 using Alnetor.Core.UiTemplates;
 using Alnetor.Core.ViewModels.DatasetManipulation;
-using Alnetor.Core.ViewModels.Validation.Utils;
-using CoreResources = Alnetor.Core.Resources.AppResources;
-using Resources = Alnetor.Core.Resources.AppResources;
+using CoreResources = Alnetor.Core.AppResources;
+using Resources = Alnetor.Core.AppResources;
 
 namespace Alnetor.Core.ViewModels.SavingsGroups
 {
@@ -55,7 +53,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
 
         private ICoreDialogs _coreDialogs;
         private SyncStateInformation _syncStateInformation;
-        private RelayCommand _saveCommand;
+        private MvxCommand _saveCommand;
         private SynchronizationStates _syncState;
 
         private bool _showViewDatasetPopover;
@@ -387,7 +385,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 // completed.
                 if (value == DatabaseOperationStatus.Success)
                 {
-                    new RelayCommand(async () =>
+                    new MvxCommand(async () =>
                     {
                         await RefreshGroupsAsync();
                     }
@@ -538,7 +536,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
             }
         }
 
-        public RelayCommand SaveCommand
+        public MvxCommand SaveCommand
         {
             get { return _saveCommand; }
             set
@@ -625,7 +623,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
         public void Edit(int idOnServer)
         {
             ShowViewModel<AddGroupViewModel>(
-                new { navMode = ViewModelNavType.Edit, idOnServer },
+                new { navmode = ViewModelNavType.Edit, idOnServer },
                 new MvxBundle(new Dictionary<string, string>()
                 {
                         {
@@ -640,7 +638,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
 
             ShowViewModel<DatasetViewModel>(new
             {
-                navMode = navmode,
+                navmode = navmode,
                 groupIdOnServer = groupIdOnServer,
                 cycleIdOnServer = cycleIdOnServer,
                 datasetIdOnServer = datasetIdOnServer,
@@ -674,7 +672,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
             ViewTitle = CoreResources.Back;
 
             ShowViewModel<GprReportViewModel>(
-                new { groupIdOnServer = group.IdOnServer, grpNo = group.GroupNo },
+                new { IdOnServer = group.IdOnServer, GroupNo = group.GroupNo },
                 new MvxBundle(new Dictionary<string, string>()
                 {
                         {

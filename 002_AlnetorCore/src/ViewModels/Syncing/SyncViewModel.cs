@@ -16,6 +16,7 @@ using Alnetor.Core.Services.PlatformFunctionality;
 using Alnetor.Core.Services.Synchronization;
 using Alnetor.Core.Services.Synchronization.Upload;
 using Alnetor.Core.Services.Syncing.UpSync;
+using IUploadService = Alnetor.Core.Services.Synchronization.Upload.IUploadService;
 using Alnetor.Core.UiTemplates;
 
 namespace Alnetor.Core.ViewModels.Syncing
@@ -365,7 +366,7 @@ namespace Alnetor.Core.ViewModels.Syncing
                 }));
         }
 
-        private void ShowAlert(string text, string[] buttons, Action<int> buttonClickedCallback)
+        private void ShowAlert(string text, string[] buttons, Action<int> buttonClickedCallback = null)
         {
             ShowAlert("", text, buttons, buttonClickedCallback);
         }

@@ -6,7 +6,6 @@ using Alnetor.Droid.Services.Json;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Platform;
 using Alnetor.Core.Services.OnBoarding;
-using Alnetor.Droid.Resources;
 using Alnetor.Core.Services.Json;
 using Alnetor.Core.Services.PlatformFunctionality;
 using Alnetor.Droid.Services.Connectivity;

@@ -15,7 +15,6 @@ using Android.Widget;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Droid.Support.V4;
 using Newtonsoft.Json;
-using Plugin.CurrentActivity;
 using Alnetor.Core;
 using Alnetor.Core.Database.Models.SavingsGroups;
 using Alnetor.Core.Enums;

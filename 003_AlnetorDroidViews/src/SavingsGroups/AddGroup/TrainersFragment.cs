@@ -7,7 +7,7 @@ using MvvmCross.Binding.Droid.BindingContext;
 using MvvmCross.Binding.Droid.Views;
 using MvvmCross.Droid.Support.V4;
 using Alnetor.Core;
-using Alnetor.Core.ViewModels.AddGroup;
+using Alnetor.Core.ViewModels.SavingsGroups;
 
 namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
 {

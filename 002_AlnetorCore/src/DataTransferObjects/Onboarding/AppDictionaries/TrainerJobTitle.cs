@@ -1,4 +1,3 @@
-using Alnetor.Core.Interfaces;
 
 namespace Alnetor.Core.DataTransferObjects.Onboarding.AppDictionaries
 {

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Alnetor.Core.DataTransferObjects.Syncing;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services;
-using Alnetor.Core.Services.Resources;
 
 namespace Alnetor.Core.DataTransferObjects.Onboarding.Syncing
 {

@@ -1,4 +1,5 @@
 using Alnetor.Core.Database;
+using Alnetor.Core.Enums.Syncing;
 using Alnetor.Core.InversionOfControl;
 using System;
 using System.Collections;
@@ -18,16 +19,16 @@ namespace Alnetor.Core.Services.Database.Persistance
         /// before it is saved.
         /// </summary>
         Task<List<IDbModelsBase>> SaveAsync(IEnumerable list,
-            DbModelsBase parent
-            , bool dontUpdateModifiedDate,
-                Guid syncId,
-                Action<DbModelsBase> preSaveAction = null,
-                bool isServerRecord = true);
+            DbModelsBase parent = null
+            , bool dontUpdateModifiedDate = false,
+                Guid syncId = default(Guid),
+                Action<DbModelsBase> preSaving = null,
+                bool isServerRecord = true, SyncTypes syncType = SyncTypes.Up);
         IIocWrapper Resolver { get; set; }
         /// <summary>
         /// Decides whether an incoming record should overwrite the local one.
         /// </summary>
-        bool InComingRecordIsNewer(IDbModelsBase serverRecord, bool isServerRecord, [CallerLineNumber] int sourceLineNumber = 0, [CallerFilePath] string sourceFilePath = "");
+        bool InComingRecordIsNewer(IDbModelsBase serverRecord, bool isServerRecord = true, [CallerLineNumber] int sourceLineNumber = 0, [CallerFilePath] string sourceFilePath = "");
         void DeleteNested(IDbModelsBase model);
         /// <summary>
         /// This overload scopes the delete to the given sync id.

@@ -9,19 +9,12 @@ using Alnetor.Core.Database;
 using Alnetor.Core.Database.Attributes.ForeignKeys;
 using Alnetor.Core.Database.Models;
 using Alnetor.Core.Database.Models.SavingsGroups;
-using Alnetor.Core.Exceptions;
-using Alnetor.Core.Exceptions.Database;
-using Alnetor.Core.Types.Lookup;
 using MvvmCross.Platform;
 using MvvmCross.Binding.ExtensionMethods;
-using Alnetor.Core.Triggers;
 using RENNOTIA.Mobile.DatabaseLib.Enums;
 using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
 using Alnetor.Core.Helpers;
 using System.Runtime.CompilerServices;
-using Alnetor.Core.Database.Models.CycleGroups;
-using Alnetor.Core.Database.Models.CycleDoubleApprovals;
-using Alnetor.Core.Database.View;
 using Alnetor.Core.Database.Models.ScreenDefinitions;
 using Alnetor.Core.Extensions;
 using Alnetor.Core.Database.Models.ScreenDefinitions.PrivateNetworks;
@@ -40,7 +33,7 @@ namespace Alnetor.Core.Services.Database.Persistance
 
         public async Task<List<IDbModelsBase>> SaveAsync(IEnumerable list, DbModelsBase parent,
             bool dontUpdateModifiedDate, Guid syncId,
-            Action<DbModelsBase> preSaveAction, bool isServerRecord = true)
+            Action<DbModelsBase> preSaveAction, bool isServerRecord = true, Alnetor.Core.Enums.Syncing.SyncTypes syncType = Alnetor.Core.Enums.Syncing.SyncTypes.Up)
         {
             return await SaveInTransactionAsync(list, parent, dontUpdateModifiedDate, preSaveAction, isServerRecord,
                 new List<IDbModelsBase>(), syncId);

@@ -9,15 +9,12 @@ using MvvmCross.Platform;
 using Newtonsoft.Json;
 using RENNOTIA.Mobile.DatabaseLib.Enums;
 using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
-using RENNOTIA.Mobile.DatabaseLib.Services.Http.Rest;
 using Alnetor.Core.Database;
 using Alnetor.Core.Database.Models.OnBoarding;
 using Alnetor.Core.DataTransferObjects.Onboarding;
 using Alnetor.Core.DataTransferObjects.Onboarding.AppDictionaries;
 using Alnetor.Core.Enums.Syncing;
 using Alnetor.Core.InversionOfControl;
-using Alnetor.Core.Services.Http;
-using Alnetor.Core.Services.Http.Enums;
 using Alnetor.Core.Services.Json;
 using Alnetor.Core.Services.Logging;
 using Alnetor.Core.Services.Syncing;
@@ -45,7 +42,7 @@ namespace Alnetor.Core.Services.OnBoarding.AppDictionaries
                     // A list absent from the download gets no row, so a later lookup for that type
                     // returns null.
                     if (val == null) continue;
-                    var dictionary = new Database.Models.OnBoarding.AppDictionary();
+                    var dictionary = new Alnetor.Core.Database.Models.OnBoarding.AppDictionary();
 
                     Logger.Debug("About to show serialized value for " + val.ToString());
                     var serVal = JsonConverter.Serialize(val);
@@ -103,12 +100,12 @@ namespace Alnetor.Core.Services.OnBoarding.AppDictionaries
                 try
                 {
                     //clear table
-                    var allInstances = await DatabaseService.GetAllAsync<Database.Models.OnBoarding.AppDictionary>();
+                    var allInstances = await DatabaseService.GetAllAsync<Alnetor.Core.Database.Models.OnBoarding.AppDictionary>();
                     // The delete statement is built from the model's TableName, so a throwaway
                     // instance is created only to read it.
                     if (allInstances != null)
                     {
-                        var singleInstance = new Database.Models.OnBoarding.AppDictionary();
+                        var singleInstance = new Alnetor.Core.Database.Models.OnBoarding.AppDictionary();
                         await DatabaseService.RunQueryAsync($"Delete from {singleInstance.TableName}");
                     }
 
@@ -124,7 +121,7 @@ namespace Alnetor.Core.Services.OnBoarding.AppDictionaries
 
         public virtual async Task<bool> GetDictionariesAvailabilityAsync()
         {
-            var record = await DatabaseService.GetAllAsync<Database.Models.OnBoarding.AppDictionary>();
+            var record = await DatabaseService.GetAllAsync<Alnetor.Core.Database.Models.OnBoarding.AppDictionary>();
             // True when at least one list row is stored, not when every list is present.
             return record.Any();
         }
@@ -186,7 +183,7 @@ namespace Alnetor.Core.Services.OnBoarding.AppDictionaries
         {
 
             var serDict =
-                await DatabaseService.GetSingleAsync<Database.Models.OnBoarding.AppDictionary>(CriteriaBuilder.New().Add("DictionaryType", typeof(TDictType).Name));
+                await DatabaseService.GetSingleAsync<Alnetor.Core.Database.Models.OnBoarding.AppDictionary>(CriteriaBuilder.New().Add("DictionaryType", typeof(TDictType).Name));
             if (serDict == null) return null;
             // Finds the DTO property whose list element type is TDictType. If no property matches,
             // prop is null and the next line throws.
@@ -258,7 +255,7 @@ namespace Alnetor.Core.Services.OnBoarding.AppDictionaries
             return new List<int>();
         }
 
-        public Type ModelType => typeof(Database.Models.OnBoarding.AppDictionary);
+        public Type ModelType => typeof(Alnetor.Core.Database.Models.OnBoarding.AppDictionary);
         public List<IDbModelsBase> newVersions { get; set; }
 
         public void PreSaveCallback(object parent)

@@ -7,7 +7,6 @@ using RENNOTIA.Mobile.HttpLib;
 using RENNOTIA.Mobile.HttpLib.CallBuilders;
 using RENNOTIA.Mobile.HttpLib.Enums;
 using RENNOTIA.Mobile.HttpLib.Helpers;
-using RENNOTIA.Mobile.HttpLib.Interfaces;
 using Alnetor.Core.Config;
 using Alnetor.Core.DataTransferObjects.Onboarding.Login;
 using Alnetor.Core.Database.Models.OnBoarding;

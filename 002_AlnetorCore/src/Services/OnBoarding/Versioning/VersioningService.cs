@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Alnetor.Core.Database.Models.OnBoarding.Mutable;
 using RENNOTIA.Mobile.HttpLib;
 using RENNOTIA.Mobile.HttpLib.CallBuilders;
 using RENNOTIA.Mobile.HttpLib.Enums;
@@ -54,7 +53,7 @@ namespace Alnetor.Core.Services.OnBoarding.Versioning
                 else
                 {
                     response = await Resolver.Resolve<IApiService>().CallAsync<VersioningResponse>(
-                                   "http://mis.versioning.example:9004/versioning/v2/", args);
+                                   System.Environment.GetEnvironmentVariable("ALNETOR_VERSIONING_URL") ?? "http://mis.versioning.example:9004/versioning/v2/", args);
                 }
 
                 var newVers = response.GetObject(Resolver.Resolve<ICoreJsonService>());

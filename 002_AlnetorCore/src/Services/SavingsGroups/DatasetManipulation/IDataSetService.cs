@@ -20,7 +20,7 @@ namespace Alnetor.Core.Services.SavingsGroups.DatasetManipulation
         /// Get all datasets whose data must be uploaded
         /// </summary>
         /// <returns></returns>
-        Task<List<CycleGroupData>> GetDataSetsForUpload();
+        Task<List<Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData>> GetDataSetsForUpload();
 
         /// <summary>
         /// Network-defined fields of one dataset.

@@ -1,8 +1,6 @@
 using Alnetor.Core.DataTransferObjects.Onboarding;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services.Api;
-using Alnetor.Core.Services.Api.CallBuilders;
-using Alnetor.Core.Services.Api.Exceptions;
 using Alnetor.Core.Services.Logging;
 using RENNOTIA.Mobile.HttpLib;
 using RENNOTIA.Mobile.HttpLib.CallBuilders;

@@ -5,7 +5,6 @@ using Alnetor.Core.Database;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services.Database;
 using Alnetor.Core.Services.OnBoarding.Users;
-using Alnetor.Core.Services.Synchronization.Download.DownloadExceptions;
 using Alnetor.Core.Database.Models.ScreenDefinitions;
 using Alnetor.Core.Database.Models.ScreenDefinitions.PrivateNetworks;
 using Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen;

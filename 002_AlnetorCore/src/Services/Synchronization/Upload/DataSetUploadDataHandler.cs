@@ -5,9 +5,6 @@ using System.Threading.Tasks;
 using Alnetor.Core.Database.Models.SavingsGroups;
 using Alnetor.Core.DataTransferObjects.Syncing;
 using Alnetor.Core.Database.Models.SavingsGroups.Interfaces;
-using Alnetor.Core.Database.QueryFlags;
-using Alnetor.Core.Exceptions.Database;
-using Alnetor.Core.Exceptions.SavingsGroups;
 using Alnetor.Core.Extensions;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services.Database;
@@ -15,7 +12,6 @@ using Alnetor.Core.Services.Logging;
 using Alnetor.Core.Services.SavingsGroups;
 using Alnetor.Core.Services.SavingsGroups.DatasetManipulation;
 using Alnetor.Core.Services.SavingsGroups.DatasetManipulation.Cycles;
-using Alnetor.Core.Services.SavingsGroups.IntelligentData.DataResolution;
 using Alnetor.Core.Services.Syncing.UpSync;
 using Alnetor.Core.ViewModels.SavingsGroups;
 

@@ -21,7 +21,7 @@ namespace Alnetor.Core.Services.Synchronization.Upload
         /// Cached after the first successful load and reused for every later field; never refreshed
         /// for the life of this instance.
         /// </summary>
-        private List<Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField> _multiSelectFields = null;
+        private List<Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField> _multiSelectFields = null;
 
         private IDataFieldScreensService DataFieldsService = Ioc.Resolve<IDataFieldScreensService>();
 

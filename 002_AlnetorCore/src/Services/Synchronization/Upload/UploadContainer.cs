@@ -1,7 +1,6 @@
 using Alnetor.Core.DataTransferObjects.Syncing;
 using Alnetor.Core.Enums.Syncing;
 using Alnetor.Core.Services.Api;
-using Alnetor.Core.Services.Synchronization.Upload.Conversion;
 
 namespace Alnetor.Core.Services.Synchronization.Upload
 {

@@ -7,7 +7,6 @@ using Alnetor.Core.DataTransferObjects.Onboarding.Syncing;
 using Alnetor.Core.DataTransferObjects.SavingsGroups.Upload;
 using Alnetor.Core.DataTransferObjects.Syncing;
 using Alnetor.Core.Enums.Syncing;
-using Alnetor.Core.Exceptions;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services.Api;
 using Alnetor.Core.Services.Syncing.UpSync;

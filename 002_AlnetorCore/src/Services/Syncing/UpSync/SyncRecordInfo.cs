@@ -38,7 +38,7 @@ namespace Alnetor.Core.Services.Syncing.UpSync
         public Type TypeOfRecord => Record?.GetType();
         public Dictionary<string, string> DisplayInfo { get; private set; } = new Dictionary<string, string>();
 
-        public SyncRecordInfo(IDbModelsBase record, Type errorResolverViewModel, SyncStatusGroupingTexts statusGroupingTexts)
+        public SyncRecordInfo(IDbModelsBase record, Type errorResolverViewModel = null, SyncStatusGroupingTexts statusGroupingTexts = null)
         {
             Record = record;
             ErrorResolverViewModel = errorResolverViewModel;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MvvmCross.Binding.ExtensionMethods;
-using RENNOTIA.Mobile.DatabaseLib.Index.Implementations;
-using RENNOTIA.Mobile.DatabaseLib.Search.Implementations;
 using Alnetor.Core.Database.Models.SavingsGroups.Interfaces;
 using Alnetor.Core.Extensions;
 using Alnetor.Core.ViewModels.Validation.Validations;

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using TalbeZo.Vsla.Validations.Validations;
 
 namespace Alnetor.Core.ViewModels.Validation.Validations
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Alnetor.Core.Database.Models.ScreenDefinitions.PrivateNetworks;
 using Alnetor.Core.Database.Models.SavingsGroups;
-using Alnetor.Core.Enums.Database;
 using Alnetor.Core.Enums.Screens;
-using RENNOTIA.Mobile.DatabaseLib.Crud.Commands;
 using RENNOTIA.Mobile.DatabaseLib.Enums;
 using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
 

@@ -223,7 +223,7 @@ namespace Alnetor.Core.Services.SavingsGroups.DataFieldScreens.ScreenDefiners
     /// <summary>
     /// Standard screens definer.
     /// </summary>
-    internal class StandardScreensDefiner : ScreenDefinerBase<Database.Models.ScreenDefinitions.StandardScreen.StandardScreenCategory, Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField>
+    internal class StandardScreensDefiner : ScreenDefinerBase<Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen.StandardScreenCategory, Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField>
     {
         /// <summary>
         /// Screen type.
@@ -245,12 +245,12 @@ namespace Alnetor.Core.Services.SavingsGroups.DataFieldScreens.ScreenDefiners
         /// Gets screen fields asynchronously.
         /// </summary>
         /// <returns>List of screen fields.</returns>
-        public override async Task<List<Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField>> GetScreenFieldsAsync()
+        public override async Task<List<Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField>> GetScreenFieldsAsync()
         {
             // Loads every standard field row and then filters in memory by screen type. A screen
             // type with no fields gives an empty list, and GetFieldsAsync then returns an empty
             // dictionary.
-            var allFields = await DbService.GetAllAsync<Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField>().ConfigureAwait(false);
+            var allFields = await DbService.GetAllAsync<Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField>().ConfigureAwait(false);
             return allFields.Where(a => a.ScreenFieldTypeEnum == _screenType).ToList();
         }
 
@@ -259,7 +259,7 @@ namespace Alnetor.Core.Services.SavingsGroups.DataFieldScreens.ScreenDefiners
         /// </summary>
         /// <param name="networkId">Network ID.</param>
         /// <returns>List of screen fields.</returns>
-        protected override Task<List<Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField>> GetScreenFieldsAsync(int networkId)
+        protected override Task<List<Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField>> GetScreenFieldsAsync(int networkId)
         {
             // Standard screens have no per-network fields, so calling GetFieldsByIdAsync on this
             // definer throws here. It throws only if _fields has not already been filled by

@@ -14,14 +14,14 @@ namespace Alnetor.Core.Services.SavingsGroups.DatasetManipulation.CycleGroupData
     // ReSharper disable once RedundantNameQualifier
     internal class CycleGroupDataService : ServicesBase, ICycleGroupDataService, ICycleGroupDataServiceTestHelper
     {
-        public async Task<Database.Models.SavingsGroups.CycleGroupData> GetCycleGroupData(int idOnServer, DatabaseQueryFlags flags = DatabaseQueryFlags.NotDeleted)
+        public async Task<Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData> GetCycleGroupData(int idOnServer, DatabaseQueryFlags flags = DatabaseQueryFlags.NotDeleted)
         {
-            return await DatabaseService.GetSingleAsync<Database.Models.SavingsGroups.CycleGroupData>(CriteriaBuilder.New().Add("IdOnServer", idOnServer), flags);
+            return await DatabaseService.GetSingleAsync<Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData>(CriteriaBuilder.New().Add("IdOnServer", idOnServer), flags);
         }
 
-        public async Task<List<Database.Models.SavingsGroups.CycleGroupData>> GetCycleGroupDatas(int cycleId, DatabaseQueryFlags flags = DatabaseQueryFlags.NotDeleted)
+        public async Task<List<Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData>> GetCycleGroupDatas(int cycleId, DatabaseQueryFlags flags = DatabaseQueryFlags.NotDeleted)
         {
-            return await DatabaseService.GetManyAsync<Database.Models.SavingsGroups.CycleGroupData>(CriteriaBuilder.New().Add("CycleId", cycleId), flags);
+            return await DatabaseService.GetManyAsync<Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData>(CriteriaBuilder.New().Add("CycleId", cycleId), flags);
         }
 
         public async Task<List<StandardDefinedField>> GetCycleGroupDataStandardDfData(int groupDataId, DatabaseQueryFlags flags = DatabaseQueryFlags.NotDeleted)
@@ -38,16 +38,16 @@ namespace Alnetor.Core.Services.SavingsGroups.DatasetManipulation.CycleGroupData
         /// An empty criteria set combined with the Unsynced flag returns unsynced rows from every
         /// cycle.
         /// </summary>
-        public async Task<List<Database.Models.SavingsGroups.CycleGroupData>> GetUnSyncedCycleGroupDatasAsync()
+        public async Task<List<Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData>> GetUnSyncedCycleGroupDatasAsync()
         {
-            return await DatabaseService.GetManyAsync<Database.Models.SavingsGroups.CycleGroupData>(CriteriaBuilder.New(), DatabaseQueryFlags.Unsynced);
+            return await DatabaseService.GetManyAsync<Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData>(CriteriaBuilder.New(), DatabaseQueryFlags.Unsynced);
         }
 
-        public async Task PersistAsync(Database.Models.SavingsGroups.CycleGroupData cycleGroupData)
+        public async Task PersistAsync(Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData cycleGroupData)
         {
             // exceptions need to be handled by the caller...
 
-            var groupData = await DatabaseService.GetSingleAsync<Database.Models.SavingsGroups.CycleGroupData>(CriteriaBuilder.New().Add("IdOnServer", cycleGroupData.IdOnServer), DatabaseQueryFlags.NotDeleted);
+            var groupData = await DatabaseService.GetSingleAsync<Alnetor.Core.Database.Models.SavingsGroups.CycleGroupData>(CriteriaBuilder.New().Add("IdOnServer", cycleGroupData.IdOnServer), DatabaseQueryFlags.NotDeleted);
 
             // Reuse the local Id of a non-deleted row with the same IdOnServer so the save updates
             // that row instead of inserting a duplicate. With no match, the Id from the incoming

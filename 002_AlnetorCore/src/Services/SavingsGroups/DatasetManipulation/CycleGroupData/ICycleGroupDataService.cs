@@ -2,7 +2,6 @@ using Alnetor.Core.Database.Models.SavingsGroups;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services.Syncing.DownSync;
 using Alnetor.Core.Services.Syncing.UpSync;
-using RENNOTIA.Mobile.DatabaseLib.Services.Database.Persistance;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Alnetor.Core.Database.Models.SavingsGroups.Interfaces;

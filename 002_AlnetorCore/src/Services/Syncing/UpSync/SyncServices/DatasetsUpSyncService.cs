@@ -2,7 +2,6 @@ using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
 using Alnetor.Core.Database;
 using Alnetor.Core.DataTransferObjects.SavingsGroups.Upload;
 using Alnetor.Core.Database.Models.SavingsGroups;
-using Alnetor.Core.Services.Syncing.Base;
 using Alnetor.Core.Services.SavingsGroups;
 using Alnetor.Core.Services.SavingsGroups.DatasetManipulation.Cycles;
 using Alnetor.Core.Services.SavingsGroups.DatasetManipulation.CycleGroupData;

@@ -1,16 +1,8 @@
 using MvvmCross.Platform;
-using MvvmCross.Platform.Core;
-using RENNOTIA.Mobile.DatabaseLib.Context;
-using RENNOTIA.Mobile.DatabaseLib.Helpers;
 using Alnetor.Core.Database.Models.ScreenDefinitions;
-using Alnetor.Core.Database.Models.SimpleMeeting;
-using Alnetor.Core.Events;
 using Alnetor.Core.Extensions;
 using Alnetor.Core.Helpers;
-using Alnetor.Core.Messenger;
-using Alnetor.Core.Models.SpendModels;
 using Alnetor.Core.Services.Json;
-using Alnetor.Core.ViewModels.Enums;
 using Alnetor.Core.ViewModels.Validation.Validations;
 using System.Collections.Generic;
 

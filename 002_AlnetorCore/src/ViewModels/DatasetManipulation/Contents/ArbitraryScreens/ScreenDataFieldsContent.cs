@@ -9,7 +9,6 @@ using Alnetor.Core.Constants;
 using Alnetor.Core.Database.Models.ScreenDefinitions;
 using Alnetor.Core.Database.Models.ScreenDefinitions.PrivateNetworks;
 using Alnetor.Core.Database.Models.SavingsGroups;
-using Alnetor.Core.Enums.Reports;
 using Alnetor.Core.Enums.Screens;
 using Alnetor.Core.Extensions;
 using Alnetor.Core.Helpers;
@@ -18,7 +17,6 @@ using Alnetor.Core.Services;
 using TalbeZo.Forms;
 using Alnetor.Core.Services.SavingsGroups.DataFieldScreens;
 using Alnetor.Core.Services.SavingsGroups.DatasetManipulation.PrivateNetworks;
-using RENNOTIA.Mobile.HttpLib.Clients;
 using RENNOTIA.Mobile.HttpLib.Enums;
 using TalbeZo.Vsla.Validations;
 
@@ -117,10 +115,10 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents.ArbitraryScreens
                             switch (this.ScreenType)
                             {
                                 case ScreenType.Udf:
-                                    ModelName = Localization.AppResources.DatasetSidePaneButtonUdfData;
+                                    ModelName = AppResources.DatasetSidePaneButtonUdfData;
                                     break;
                                 case ScreenType.Sdf:
-                                    ModelName = Localization.AppResources.DatasetSidePaneButtonSdfData;
+                                    ModelName = AppResources.DatasetSidePaneButtonSdfData;
                                     break;
                                 case ScreenType.Ndf:
                                     var field = screenField;
@@ -153,7 +151,7 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents.ArbitraryScreens
                         // Missing numeric limits default to 0, so a field with no Max is described
                         // with Max = 0 and not left null.
                         dataFieldHolders[lastIndex].Value.ValidationInfo.FieldValidationDefinition =
-                            new ValidableField.ValidationInfo.DataFieldDefinition 
+                            new TalbeZo.Vsla.Validations.ValidableField.ValidationInfo.DataFieldDefinition 
                             {
                                 DecimalFractions = screenField.DecimalFractions ?? 0,
                                 Name = screenField.Name,
@@ -226,6 +224,13 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents.ArbitraryScreens
             if (ScreenType == ScreenType.Ndf)
                 return GetNetworkDataFields(parentId);
             return GetStandardDataFields(parentId);
+        }
+
+        /// <summary>
+        /// Nothing to set up: the fields of these screens are built from the screen definitions.
+        /// </summary>
+        public override void InitializeValidableFields()
+        {
         }
 
         /// <summary>

@@ -1,0 +1,7 @@
+namespace Alnetor.Core.Enums.Syncing
+{
+    public enum SyncTypes
+    {
+        Up
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alnetor.Core.ViewModels.Validation.Validations
+{
+    public enum PropertyType
+    {
+        Decimal
+    }
+}

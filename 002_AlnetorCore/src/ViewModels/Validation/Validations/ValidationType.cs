@@ -1,0 +1,8 @@
+namespace Alnetor.Core.ViewModels.Validation.Validations
+{
+    public enum ValidationType
+    {
+        Default,
+        Amount
+    }
+}
