@@ -3,6 +3,7 @@
 // (the visible views of the top activity and the dialogs over it) and takes typed commands:
 //   tap ID [N] | type ID TEXT | check ID | item ID N | back | gps LAT LON | screen | quit
 // ID is a view's id name (or its text, for views without one); N picks among views of that name.
+// A text of several words is given whole: tap Not now.
 using System;
 using System.IO;
 using System.Linq;
@@ -99,9 +100,12 @@ namespace Android.Device
             {
                 case "tap":
                 case "check":
-                    if (words[0] == "tap" && Arg(1) == "home" && Find("home", 0) == null)
+                    // a text of several words (a dialog button) is taken whole
+                    var n = 0;
+                    var name = words.Length > 2 && !int.TryParse(words[2], out n) ? words[1] + " " + words[2] : Arg(1);
+                    if (words[0] == "tap" && name == "home" && Find("home", 0) == null)
                         Activity.Top?.OnOptionsItemSelected(new HomeItem());
-                    else if (Enabled(Find(Arg(1), words.Length > 2 ? int.Parse(words[2]) : 0)) is View view)
+                    else if (Enabled(Find(name, n)) is View view)
                         view.PerformClick();
                     break;
                 case "type":

@@ -26,6 +26,8 @@ using Microsoft.AspNetCore.Builder;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.Views;
 using MvvmCross.Platform;
+using MvvmCross.Platform.Platform;
+using MvvmCross.Plugins.Json;
 using SQLite.Net.Platform.XamarinAndroid;
 using Xunit;
 
@@ -72,12 +74,12 @@ namespace Alnetor.Tests.Sync
             Mvx.ClearAll();
             Shown.Clear();
             Mvx.RegisterSingleton<IMvxViewDispatcher>(this);
-            new MvvmCross.Plugins.Json.PluginLoader().EnsureLoaded();
             var app = new App();
             var dbPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "alnetor1.db3");
             AsyncHelper.RunSync(() => app.Configure(dbPath, new SQLitePlatformAndroidN()));
             Mvx.RegisterType<IPasswordHasher, Sha256Hasher>();
-            Mvx.RegisterType<IJsonExceptionEvaluator, JsonErrors>();
+            Mvx.RegisterType<IMvxJsonConverter, JsonConverter>();
+            Mvx.RegisterType<IJsonExceptionEvaluator, JsonConverter>();
             Mvx.RegisterSingleton<IPlatformFunctionalityService>(new Device(this));
             new App();
             Mvx.Resolve<IMvxAppStart>().Start();
@@ -200,7 +202,7 @@ namespace Alnetor.Tests.Sync
         {
         }
 
-        private class JsonErrors : IJsonExceptionEvaluator
+        private class JsonConverter : MvxJsonConverter, IJsonExceptionEvaluator
         {
             public bool IsJsonSerializationException(Exception exception) => exception is Newtonsoft.Json.JsonException;
         }
