@@ -16,6 +16,7 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string LocationService = "location";
+        public const string ConnectivityService = "connectivity";
 
         public Resources Resources { get; } = new Resources();
         public Context ApplicationContext => Android.App.Application.Context ?? this;
@@ -25,7 +26,8 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent) => Android.App.Activity.Launch(intent);
 
         public Java.Lang.Object GetSystemService(string name)
-            => name == LocationService ? Android.Locations.LocationManager.Instance : null;
+            => name == LocationService ? Android.Locations.LocationManager.Instance
+                : name == ConnectivityService ? Android.Net.ConnectivityManager.Instance : (Java.Lang.Object)null;
 
         /// <summary>The device has granted every permission the app asks for.</summary>
         public Permission CheckSelfPermission(string permission) => Permission.Granted;

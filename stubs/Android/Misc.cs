@@ -1,5 +1,6 @@
 // Stand-in for Android: Android.Graphics, Android.Text, Android.Util, Android.Webkit and
-// Android.Locations (the location manager reports the fix the device is given).
+// Android.Locations (the location manager reports the fix the device is given) and Android.Net (the device's
+// network, which the device can switch off).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -145,5 +146,23 @@ namespace Android.Locations
             foreach (var listener in listeners)
                 listener.OnLocationChanged(new Location(GpsProvider) { Latitude = latitude, Longitude = longitude });
         }
+    }
+}
+
+namespace Android.Net
+{
+    public class ConnectivityManager : Java.Lang.Object
+    {
+        public static ConnectivityManager Instance { get; } = new ConnectivityManager();
+
+        /// <summary>Set by the device; the network is up unless it is switched off.</summary>
+        public bool Connected { get; set; } = true;
+
+        public NetworkInfo ActiveNetworkInfo => Connected ? new NetworkInfo() : null;
+    }
+
+    public class NetworkInfo : Java.Lang.Object
+    {
+        public bool IsConnected => true;
     }
 }

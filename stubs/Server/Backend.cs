@@ -73,8 +73,10 @@ namespace Alnetor.Server
             int trainerId = request.TrainerId;
             if (trainerLogin)
             {
+                // the app takes a user without a trainer (id < 0) as a login that did not succeed, and shows the message
                 if (user.TrainerIds.Count == 0)
-                    return Reply(403, "No trainer profile is linked to this account. Please contact your supervisor.");
+                    return Reply(100, "No trainer profile is linked to this account. Please contact your supervisor.",
+                        new { user = UserJson(user, -1), trainers = new object[0] });
                 if (trainerId > 0 && !user.TrainerIds.Contains(trainerId))
                     return Reply(403, "This trainer profile is not linked to this account.");
                 if (trainerId <= 0 && user.TrainerIds.Count > 1)

@@ -1,8 +1,8 @@
 // Stand-in for Android: the device. It does the host's part: registers the app's resources, starts
 // the app's launcher activity ([Activity(MainLauncher = true)]) as Android would, prints the screen
 // (the visible views of the top activity and the dialogs over it) and takes typed commands:
-//   tap ID [N] | type ID TEXT | check ID | item ID N | back | gps LAT LON | screen | quit
-// ID is a view's id name (or its text, for views without one); N picks among views of that name.
+//   tap ID [N] | type ID TEXT | check ID | item ID N | back | gps LAT LON | wait MS | network on|off | screen | quit
+// ID is a view's id name (or its text, for views without one); N picks among views of that name. ID[N] does too.
 // A text of several words is given whole: tap Not now.
 using System;
 using System.IO;
@@ -26,6 +26,7 @@ namespace Android.Device
         /// <summary>app: the app's assembly; by default the one beside the device that has a launcher activity.</summary>
         public Device(Assembly app = null)
         {
+            Android.Net.ConnectivityManager.Instance.Connected = true;
             _app = app ?? Directory.GetFiles(AppContext.BaseDirectory, "*.dll").Select(TryLoad)
                 .FirstOrDefault(a => a != null && Launcher(a) != null) ?? throw new InvalidOperationException("No app with a launcher activity");
         }
@@ -54,6 +55,8 @@ namespace Android.Device
         public void Run(TextReader input, TextWriter output)
         {
             _out = output;
+            // a start is a new process: nothing is left of a former run's container
+            MvvmCross.Platform.Mvx.ClearAll();
             foreach (var activity in Activity.Activities)
                 activity.Finish();
             foreach (var dialog in Dialog.Showing)
@@ -95,7 +98,7 @@ namespace Android.Device
 
         private void Execute(string[] words)
         {
-            string Arg(int i) => words.Length > i ? words[i] : throw new ArgumentException("usage: tap ID [N] | type ID TEXT | check ID | item ID N | back | gps LAT LON | screen | quit");
+            string Arg(int i) => words.Length > i ? words[i] : throw new ArgumentException("usage: tap ID [N] | type ID TEXT | check ID | item ID N | back | gps LAT LON | wait MS | network on|off | screen | quit");
             switch (words[0])
             {
                 case "tap":
@@ -139,6 +142,13 @@ namespace Android.Device
                     LocationManager.Instance.ReportFix(double.Parse(Arg(1), System.Globalization.CultureInfo.InvariantCulture),
                         double.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture));
                     break;
+                case "wait":
+                    // time passes on the device (timed dialogs close, timers fire)
+                    System.Threading.Thread.Sleep(int.Parse(Arg(1)));
+                    break;
+                case "network":
+                    Android.Net.ConnectivityManager.Instance.Connected = Arg(1) == "on";
+                    break;
                 case "screen":
                     break;
                 default:
@@ -157,6 +167,10 @@ namespace Android.Device
         /// <summary>The N-th shown view with that id name (or text), dialogs first.</summary>
         private View Find(string name, int index)
         {
+            // ID[N] picks the N-th too, where N can't follow (type ID[N] TEXT)
+            var at = System.Text.RegularExpressions.Regex.Match(name, @"^(.+)\[(\d+)\]$");
+            if (at.Success)
+                (name, index) = (at.Groups[1].Value, int.Parse(at.Groups[2].Value));
             var found = Roots().SelectMany(r => Shown(r.Item2))
                 .Where(v => IdName(v) == name || (v is TextView t && t.Text == name)).ElementAtOrDefault(index);
             if (found == null && name != "home")

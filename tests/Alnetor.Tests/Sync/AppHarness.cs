@@ -71,6 +71,8 @@ namespace Alnetor.Tests.Sync
                 Directory.CreateDirectory(Home);
             }
             Environment.SetEnvironmentVariable("HOME", Home);
+            // On the device the app's folder always exists.
+            Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
             Mvx.ClearAll();
             Shown.Clear();
             Mvx.RegisterSingleton<IMvxViewDispatcher>(this);
@@ -151,8 +153,9 @@ namespace Alnetor.Tests.Sync
                          (data.VbtfIsEndCycleDividend, "No") })
                 field.Value = value;
             dataset.SdfScreen.UiComponents.First(f => f.FieldType == "text").Value.Value = "Church hall";
+            dataset.ActionShowDasetSaveResultToast = () => { };
             dataset.ValidateAndSaveDataset(AppResources.AcceptAndSave);
-            await Until(() => dataset.DatabaseOperationStatus != 0 || dataset.ValidationErrors.Count > 0);
+            await Until(() => !Shown.Contains(dataset));
         }
 
         public async Task SyncAsync(DashboardViewModel dashboard)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Alnetor.Core.Database.Models.SavingsGroups;
+using Alnetor.Core.Database.Models.Trainers;
 using Alnetor.Core.Database;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services.Database;
@@ -50,7 +51,6 @@ namespace Alnetor.Tests.Sync
             app.Alerts.Last().ButtonClickedCallback(1);
             await app.SaveDatasetAsync((DatasetViewModel)app.Shown.Last());
             await app.SyncAsync((DashboardViewModel)app.Shown.Last());
-            foreach (var a in app.Alerts) Console.WriteLine("DBG alert " + a.AlertTitle + "|" + a.AlertText);
 
             var group = (await All<SavingsGroup>()).Single();
             var cycle = (await All<Cycle>()).Single();
@@ -67,6 +67,44 @@ namespace Alnetor.Tests.Sync
             Assert.Contains(await All<StandardDefinedField>(), f => f.Value == "Church hall" && f.GroupDataId == data.IdOnServer);
         }
 
+        [Fact]
+        public async Task A_rejected_group_is_listed_with_the_servers_message_and_the_download_is_skipped()
+        {
+            using var app = await AppHarness.StartAsync();
+            var dashboard = await app.LoginAsync("ann", "ann-pass", 1);
+            await app.SyncAsync(dashboard);
+            for (var i = 0; i < 2; i++)
+            {
+                app.AddGroup((DashboardViewModel)app.Shown.Last(), "Umoja", 101);
+                app.Alerts.Last().ButtonClickedCallback(0);
+            }
+            dashboard = (DashboardViewModel)app.Shown.Last();
+            await app.SyncAsync(dashboard);
+
+            var rejected = dashboard.SyncRecords.Single();
+            Assert.Equal("A group named 'Umoja' already exists.", rejected.FailureMessages[0].Message);
+            var groups = await All<SavingsGroup>();
+            Assert.Equal(2, groups.Count);
+            Assert.Contains(groups, g => g.Id == rejected.Record.Id && g.IdOnServer < 0 && !g.IsSynced);
+        }
+
+        [Fact]
+        public async Task Version_flag_3_blocks_the_sync()
+        {
+            var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            seed["versioning"]["versions"]["2.0.0"] = new JsonObject { ["flag"] = 3, ["message"] = "Please update the app." };
+            var seedPath = Path.GetTempFileName();
+            File.WriteAllText(seedPath, seed.ToJsonString());
+            using var app = await AppHarness.StartAsync(seedPath);
+            var dashboard = await app.LoginAsync("ann", "ann-pass", 1);
+            dashboard.AppVersion = "2.0.0";
+            await app.SyncAsync(dashboard);
+
+            Assert.Equal("Please update the app.", app.Alerts.Last().AlertText);
+            Assert.Empty(await All<Trainer>());
+        }
+
         private static Task<List<T>> All<T>() where T : DbModelsBase, new() => Ioc.Resolve<IDatabaseService>().GetAllAsync<T>();
     }
 }
+

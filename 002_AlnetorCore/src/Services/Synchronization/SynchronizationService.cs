@@ -47,11 +47,11 @@ namespace Alnetor.Core.Services.Synchronization
 
                 if (doUpload)
                 {
-                    // Any non-null result from the upload aborts the sync with an error before
-                    // groups are pulled.
+                    // Any non-null result from the upload ends the sync before groups are pulled;
+                    // the failed records go back to the caller, which lists them.
                     uploadInfo = await _uploadService.UploadAllAsync();
                     if (uploadInfo != null)
-                        throw new Exception(AppResources.HttpError500SyncText);
+                        return uploadInfo;
                 }
 
                 // Groups are pulled last, after any pending local records have been pushed.

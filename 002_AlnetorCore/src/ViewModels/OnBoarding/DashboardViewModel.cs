@@ -29,7 +29,6 @@ namespace Alnetor.Core.ViewModels.OnBoarding
         {
             base.Start();
             RefreshInfo();
-            Trainers = AsyncHelper.RunSync(() => Ioc.Resolve<ITrainersService>().GetAllActiveFieldOfficers());
         }
 
         /// <summary>
@@ -44,7 +43,14 @@ namespace Alnetor.Core.ViewModels.OnBoarding
         public bool ShowTrainerList
         {
             get { return _showTrainerList; }
-            set { _showTrainerList = value; RaisePropertyChanged(() => ShowTrainerList); }
+            set
+            {
+                // read when the list opens: the trainers come with a sync, which may have run since the start
+                if (value)
+                    Trainers = AsyncHelper.RunSync(() => Ioc.Resolve<ITrainersService>().GetAllActiveFieldOfficers());
+                _showTrainerList = value;
+                RaisePropertyChanged(() => ShowTrainerList);
+            }
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using Alnetor.Core.Services;
 using Alnetor.Core.Services.Json;
 using Alnetor.Core.Services.OnBoarding;
 using Alnetor.Core.Services.OnBoarding.Users;
+using Alnetor.Core.UiTemplates;
 
 namespace Alnetor.Core.ViewModels.OnBoarding
 {
@@ -168,6 +169,8 @@ namespace Alnetor.Core.ViewModels.OnBoarding
             if (exception != null)
             {
                 LoginError = exception is NotConnectedToInternetException ? AppResources.GenericNoConnection : exception.Message;
+                // the form only marks its fields; the message itself is shown as an alert
+                (CoreDialogs as CoreDialogs)?.Alert(LoginError, new[] { AppResources.Ok }, null);
             }
             return exception != null;
         }

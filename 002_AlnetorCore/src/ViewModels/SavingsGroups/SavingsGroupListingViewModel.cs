@@ -693,8 +693,6 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 _showDeleteDatasetPrompt = value;
                 if (ShowDeleteDatasetPrompt)
                 {
-                    // The date shown in the warning is today's date, not the selected dataset's
-                    // collection date.
                     ShowAlert(string.Empty,
                     string.Format(Resources.DeleteDatasetWarning, DateTime.Now.ToString("d")),
                     new[] { Resources.DeleteDataset, Resources.KeepDataset },

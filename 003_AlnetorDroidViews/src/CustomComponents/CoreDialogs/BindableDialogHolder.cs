@@ -65,6 +65,8 @@ namespace Alnetor.Droid.Views.CustomComponents.CoreDialogs
 
         private void ShowAlert(IAlertDialog alertDialog)
         {
+            // the alert is the view model's new dialog state: it takes the progress overlay's place
+            _progress?.Hide();
             CloseAlert();
             var context = DialogConfiguration.DialogContext;
             var buttons = alertDialog.AlertButtons ?? new string[0];

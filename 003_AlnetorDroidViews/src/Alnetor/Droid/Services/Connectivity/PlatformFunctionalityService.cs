@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using System.Net.NetworkInformation;
+using Android.Net;
 using Android.OS;
 using Alnetor.Core.Enums;
 using Alnetor.Core.Services.PlatformFunctionality;
@@ -15,7 +15,9 @@ namespace Alnetor.Droid.Services.Connectivity
     {
         private Java.Lang.Runnable _pendingTimeOut;
 
-        public bool ConnectionExists => NetworkInterface.GetIsNetworkAvailable();
+        public bool ConnectionExists
+            => ((ConnectivityManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService))
+                .ActiveNetworkInfo?.IsConnected == true;
 
         /// <summary>
         /// The language part of the UI culture that the language screen sets, for example "en".
