@@ -30,12 +30,9 @@ namespace Alnetor.Tests.Jobs
         public void J7_ListsTheGroups_AndSearchesThemByNumberAndName()
         {
             using var device = new DeviceSession();
-            using (var w = new System.IO.StreamWriter("/tmp/jobsB/live.txt") { AutoFlush = true })
-                new Android.Device.Device(typeof(Alnetor.Droid.Setup).Assembly).Run(new System.IO.StringReader(string.Join("\n", Start(device)) + "\nquit\n"), w);
             device.Run(Start(device).Concat(AddGroup("Umoja")).Concat(NoLocation).Concat(AddGroup("Baraka")).Concat(NoLocation)
                 .Concat(new[] { "tap dashboardGroupList", "type search_group_input_field 2", "type search_group_input_field bAR",
                     "type search_group_input_field" }).ToArray());
-            System.IO.File.WriteAllText("/tmp/jobsB/t7.txt", string.Join("\n.\n", device.Screens));
 
             var screens = device.Screens.Skip(device.Screens.FindIndex(s => s.Contains("search_group_input_field"))).ToList();
             Assert.Contains("\"Umoja\"", screens[0]);

@@ -1066,7 +1066,8 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation
                     this.SavingsGroup as SavingsGroup,
                     false,
                     default(Guid),
-                    this.PreSaveAction);
+                    this.PreSaveAction,
+                    isServerRecord: false);
 
                 //update the group
                 var savingsGroup = (SavingsGroup)this.SavingsGroup;

@@ -694,7 +694,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 if (ShowDeleteDatasetPrompt)
                 {
                     ShowAlert(string.Empty,
-                    string.Format(Resources.DeleteDatasetWarning, DateTime.Now.ToString("d")),
+                    string.Format(Resources.DeleteDatasetWarning, SelectedDataset.CollectionDate.ToString("d")),
                     new[] { Resources.DeleteDataset, Resources.KeepDataset },
                     DeleteDatasetCallBack);
                 }
