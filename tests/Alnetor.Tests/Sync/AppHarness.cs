@@ -44,6 +44,9 @@ namespace Alnetor.Tests.Sync
         public bool Connected = true;
         public readonly List<IMvxViewModel> Shown = new List<IMvxViewModel>();
         public readonly List<IAlertDialog> Alerts = new List<IAlertDialog>();
+        private readonly List<string> _homes = new List<string>();
+        private static readonly string[] Settings = { "HOME", "ALNETOR_ROOT_URL", "ALNETOR_VERSIONING_URL" };
+        private readonly string[] _settingsBefore = Array.ConvertAll(Settings, Environment.GetEnvironmentVariable);
 
         public static async Task<AppHarness> StartAsync(string seedPath = null)
         {
@@ -63,12 +66,12 @@ namespace Alnetor.Tests.Sync
         }
 
         /// <summary>Starts the app again, on the same device files or on a fresh device.</summary>
-        public LoginViewModel StartApp(bool fresh)
+        public void StartApp(bool fresh)
         {
             if (fresh)
             {
                 Home = Path.Combine(Path.GetTempPath(), "alnetor-sync-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(Home);
+                _homes.Add(Directory.CreateDirectory(Home).FullName);
             }
             Environment.SetEnvironmentVariable("HOME", Home);
             // On the device the app's folder always exists.
@@ -85,7 +88,6 @@ namespace Alnetor.Tests.Sync
             Mvx.RegisterSingleton<IPlatformFunctionalityService>(new Device(this));
             new App();
             Mvx.Resolve<IMvxAppStart>().Start();
-            return (LoginViewModel)Shown.Last();
         }
 
         /// <summary>Logs in through the login screen (picking the trainer when the server offers several).</summary>
@@ -137,9 +139,8 @@ namespace Alnetor.Tests.Sync
         public async Task SaveDatasetAsync(DatasetViewModel dataset)
         {
             var cycle = dataset.CycleData;
-            var start = DateTime.Today.AddDays(-20).ToShortDateString();
             cycle.VbtfCycleNumber.Value = "1";
-            cycle.VbtfDateStart.Value = start;
+            cycle.VbtfDateStart.Value = DateTime.Today.AddDays(-20).ToShortDateString();
             cycle.VbtfMembersCount.Value = "20";
             cycle.VbtfSavingsReinvested.Value = "0";
             cycle.VbtfProperty.Value = "0";
@@ -191,8 +192,11 @@ namespace Alnetor.Tests.Sync
 
         public void Dispose()
         {
-            Mvx.ClearAll();
+            SQLite.SQLiteAsyncConnection.ResetPool();
             Server.StopAsync().Wait();
+            for (var i = 0; i < Settings.Length; i++)
+                Environment.SetEnvironmentVariable(Settings[i], _settingsBefore[i]);
+            _homes.ForEach(home => Directory.Delete(home, true));
         }
 
         // The platform services Setup registers from 003, as small doubles.

@@ -11,8 +11,6 @@ using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services.Database;
 using Alnetor.Core.ViewModels.DatasetManipulation;
 using Alnetor.Core.ViewModels.OnBoarding;
-using Alnetor.Core.ViewModels.SavingsGroups;
-using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
 using Xunit;
 
 namespace Alnetor.Tests.Sync
@@ -40,7 +38,7 @@ namespace Alnetor.Tests.Sync
             Assert.NotNull(dashboard);
             Assert.Null(((LoginViewModel)app.Shown[0]).LoginError);
         }
-    
+
         [Fact]
         public async Task Sync_uploads_new_records_and_a_fresh_device_downloads_them()
         {
@@ -96,6 +94,7 @@ namespace Alnetor.Tests.Sync
             var seedPath = Path.GetTempFileName();
             File.WriteAllText(seedPath, seed.ToJsonString());
             using var app = await AppHarness.StartAsync(seedPath);
+            File.Delete(seedPath);
             var dashboard = await app.LoginAsync("ann", "ann-pass", 1);
             dashboard.AppVersion = "2.0.0";
             await app.SyncAsync(dashboard);
