@@ -63,6 +63,8 @@ namespace Alnetor.Tests.Jobs
             Assert.Contains("errorsCountView TextView \"1 Error\"", device.Last);
             Assert.Contains("syncLblValueValue TextView \"Umoja\"", device.Last);
             Assert.Contains("syncErrors TextView \"A group named 'Umoja' already exists.\"", device.Last);
+            // the sync stopped before the group download, which would have replaced the refused local group
+            Assert.Equal("1", Db(device, "SELECT count(*) FROM SavingsGroup WHERE GroupNo < 0 AND NOT IsSynced"));
         }
 
         [Fact]
