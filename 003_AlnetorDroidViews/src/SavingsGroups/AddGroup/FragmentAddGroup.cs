@@ -393,23 +393,23 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
                         // message as well.
                         errors += error.ErrorMessage + "\n";
 
-                        foreach (var @field in error.Fields)
+                        foreach (var field in error.Fields)
                         {
                             // Field names are matched against the Validable* constants in this
                             // class, so they must stay equal to the names the view model uses.
-                            if (@field.Name == GroupName)
+                            if (field.Name == GroupName)
                             {
                                 _groupName.SetBackgroundResource(Resource.Drawable.validation_green_outline);
                             }
-                            else if (@field.Name == SelectedTrainerId)
+                            else if (field.Name == SelectedTrainerId)
                             {
                                 _groupTrainedBy.SetBackgroundResource(Resource.Drawable.validation_green_outline);
                             }
-                            else if (@field.Name == DateFirstTrained)
+                            else if (field.Name == DateFirstTrained)
                             {
                                 _dateOfTraining.SetBackgroundResource(Resource.Drawable.validation_green_outline);
                             }
-                            else if (@field.Name == MemberAtCreation)
+                            else if (field.Name == MemberAtCreation)
                             {
                                 _noOfMember.SetBackgroundResource(Resource.Drawable.validation_green_outline);
                             }
