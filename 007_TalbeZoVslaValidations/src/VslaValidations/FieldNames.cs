@@ -19,9 +19,11 @@ namespace TalbeZo.Vsla.Validations.VslaValidations
         /// Each coordinate is held as three separate fields (whole part, fraction and direction),
         /// so each part is validated on its own.
         /// </summary>
+        internal static readonly string GroupFullLatitude = "GroupFullLatitude";
         internal static readonly string GroupLatitude = "GroupLatitude";
         internal static readonly string GroupLatitudeFraction = "GroupLatitudeFraction";
         internal static readonly string GroupLatitudeDirection = "GroupLatitudeDirection";
+        internal static readonly string GroupFullLongitude = "GroupFullLongitude";
         internal static readonly string GroupLongitude = "GroupLongitude";
         internal static readonly string GroupLongitudeFraction = "GroupLongitudeFraction";
         internal static readonly string GroupLongitudeDirection = "GroupLongitudeDirection";

@@ -28,6 +28,7 @@ using TalbeZo.Forms.Validation;
 using Alnetor.Core.Services.Validation;
 using TalbeZo.Forms.Rules;
 using Alnetor.Core.ViewModels.Validation.Validations;
+using FieldNames = TalbeZo.Vsla.Validations.VslaValidations.FieldNames;
 using Alnetor.Core.Database.Models.Trainers;
 using Alnetor.Core.Services.PlatformFunctionality;
 using Alnetor.Core.ViewModels.DatasetManipulation;

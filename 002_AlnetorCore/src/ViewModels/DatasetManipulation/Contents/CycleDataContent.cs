@@ -13,6 +13,7 @@ using Alnetor.Core.Services;
 using Alnetor.Core.Services.SavingsGroups.DatasetManipulation.Cycles;
 using Alnetor.Core.Services.Trainers;
 using Alnetor.Core.ViewModels.Validation.Validations;
+using FieldNames = TalbeZo.Vsla.Validations.VslaValidations.FieldNames;
 using TalbeZo.Forms.Attributes;
 
 namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents

@@ -9,7 +9,7 @@ using TalbeZo.Forms.Attributes;
 using Alnetor.Core.ViewModels.Validation.Validations;
 using MvvmCross.Core.ViewModels;
 using Alnetor.Core.Enums;
-using FieldValidations = Alnetor.Core.ViewModels.Validation.Validations.FieldNames;
+using FieldValidations = TalbeZo.Vsla.Validations.VslaValidations.FieldNames;
 
 namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents
 {
