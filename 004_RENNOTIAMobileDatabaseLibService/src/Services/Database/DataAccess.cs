@@ -92,15 +92,6 @@ namespace RENNOTIA.Mobile.DatabaseLib.Services.Database
             return model;
         }
 
-        public Task RunInTransactionAsync(Action action)
-        {
-            return RunInTransactionAsync(() =>
-            {
-                action();
-                return Task.CompletedTask;
-            });
-        }
-
         /// <summary>
         /// The work runs outside the connection's lock, so its own awaited calls reach the connection inside the transaction.
         /// </summary>
