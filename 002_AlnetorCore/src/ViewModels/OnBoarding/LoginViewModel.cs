@@ -149,7 +149,7 @@ namespace Alnetor.Core.ViewModels.OnBoarding
             {
                 return;
             }
-            var dto = Ioc.Resolve<ICoreJsonService>().Deserialize<TrainerLoginDto>(response.RawResponse);
+            var dto = response.GetObject(Ioc.Resolve<ICoreJsonService>());
             if (dto.Trainers != null && dto.Trainers.Count > 0)
             {
                 Trainers = dto.Trainers;
