@@ -31,12 +31,6 @@ namespace Alnetor.Tests.Jobs
             .Concat(Dataset("2020-10-01", 5, 50000))
             .Concat(new[] { "tap toolbarButton", "tap toolbarButton", "tap dashboardGroupList", "item list 0" }).ToArray();
 
-        private static string Db(DeviceSession device, string sql)
-        {
-            using var connection = new SQLite.SQLiteConnection(device.DbPath);
-            return connection.ExecuteScalar<string>(sql);
-        }
-
         [Fact]
         public void J11_AddsADataset_WithItsDynamicScreens_AnErrorBlocksTheSave_AWarningNeedsAcceptAndSave()
         {
@@ -54,8 +48,8 @@ namespace Alnetor.Tests.Jobs
                                                  && s.Contains("toolbarButton Button \"Accept and save\""));
             Assert.Contains("== DashboardView", device.Last);
             Assert.Contains("toast: Dataset of Umoja saved.", device.Last);
-            Assert.Equal("1|25|0", Db(device, "SELECT count(*)||'|'||max(LoansCount)||'|'||max(IsSynced) FROM CycleGroupData"));
-            Assert.Equal("12=10;21=1500;23=8,10;24=Under the tree;25=12;26=2021-01-15;27=13", Db(device,
+            Assert.Equal("1|25|0", device.Query("SELECT count(*)||'|'||max(LoansCount)||'|'||max(IsSynced) FROM CycleGroupData"));
+            Assert.Equal("12=10;21=1500;23=8,10;24=Under the tree;25=12;26=2021-01-15;27=13", device.Query(
                 "SELECT group_concat(FieldId||'='||Value, ';') FROM (SELECT FieldId, Value FROM StandardDefinedField ORDER BY FieldId)"));
         }
 
@@ -71,8 +65,8 @@ namespace Alnetor.Tests.Jobs
 
             Assert.Contains(device.Screens, s => s.Contains("dataset_listview MvxListView\n      - TextView \"-2\"\n      - TextView \"01/10/2020\""));
             Assert.Contains("toast: Changes to the dataset of 01/10/2020 saved.", device.Last);
-            Assert.Equal("1|10|0", Db(device, "SELECT count(*)||'|'||max(LoansCount)||'|'||max(IsSynced) FROM CycleGroupData"));
-            Assert.Equal("Strong group", Db(device, "SELECT Value FROM StandardDefinedField WHERE FieldId = 14"));
+            Assert.Equal("1|10|0", device.Query("SELECT count(*)||'|'||max(LoansCount)||'|'||max(IsSynced) FROM CycleGroupData"));
+            Assert.Equal("Strong group", device.Query("SELECT Value FROM StandardDefinedField WHERE FieldId = 14"));
         }
 
         [Fact]
@@ -87,7 +81,7 @@ namespace Alnetor.Tests.Jobs
             Assert.Contains(device.Screens, s => s.Contains("Delete the dataset of 01/10/2020?"));
             Assert.Contains("The dataset of 01/10/2020 was deleted.", device.Last);
             Assert.Contains("This group has no datasets.", device.Last);
-            Assert.Equal("1|1", Db(device, "SELECT IsDeleted||'|'||SystemStatus FROM CycleGroupData"));
+            Assert.Equal("1|1", device.Query("SELECT IsDeleted||'|'||SystemStatus FROM CycleGroupData"));
         }
 
         [Fact]

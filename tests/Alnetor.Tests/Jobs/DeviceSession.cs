@@ -33,6 +33,13 @@ namespace Alnetor.Tests.Jobs
 
         public string DbPath => Path.Combine(AppFolder, "alnetor1.db3");
 
+        /// <summary>The first value the query reads from the app's database.</summary>
+        public string Query(string sql)
+        {
+            using var connection = new SQLite.SQLiteConnection(DbPath);
+            return connection.ExecuteScalar<string>(sql);
+        }
+
         public DeviceSession(string seedPath = null)
         {
             var port = new TcpListener(IPAddress.Loopback, 0);

@@ -20,12 +20,6 @@ namespace Alnetor.Tests.Jobs
         /// <summary>Saved without a location (the GPS search skipped), then back to the dashboard.</summary>
         private static readonly string[] NoLocation = { "tap tv_action", "tap Not now" };
 
-        private static string Db(DeviceSession device, string sql)
-        {
-            using var connection = new SQLite.SQLiteConnection(device.DbPath);
-            return connection.ExecuteScalar<string>(sql);
-        }
-
         [Fact]
         public void J7_ListsTheGroups_AndSearchesThemByNumberAndName()
         {
@@ -53,7 +47,7 @@ namespace Alnetor.Tests.Jobs
                 "tap locationLatitudeRadioNorth", "type locationLongitudeEditText 36", "type locationLongitudeFractionEditText 8",
                 "tap locationLongitudeRadioEast")).ToArray());
             Assert.Contains("addGroupErrorlabel TextView \"Group name is required.", device.Last);
-            Assert.Equal("0", Db(device, "SELECT count(*) FROM SavingsGroup"));
+            Assert.Equal("0", device.Query("SELECT count(*) FROM SavingsGroup"));
 
             device.Run(Start(device).Concat(AddGroup("Umoja", "type locationLatitudeEditText 1", "type locationLatitudeFractionEditText 2345",
                     "tap locationLatitudeRadioNorth", "type locationLongitudeEditText 36", "type locationLongitudeFractionEditText 8",
@@ -63,8 +57,8 @@ namespace Alnetor.Tests.Jobs
                 .Concat(new[] { "wait 5500", "tap Not now" }).ToArray());
 
             Assert.Contains("== DashboardView", device.Last);
-            Assert.Equal("Umoja|1.2345|36.8|0", Db(device, "SELECT GroupName||'|'||Latitude||'|'||Longitude||'|'||IsSynced FROM SavingsGroup WHERE GroupNo < 0 AND GroupName = 'Umoja'"));
-            Assert.Equal("Baraka|-0.51234|35.27|0", Db(device, "SELECT GroupName||'|'||Latitude||'|'||Longitude||'|'||IsSynced FROM SavingsGroup WHERE GroupNo < 0 AND GroupName = 'Baraka'"));
+            Assert.Equal("Umoja|1.2345|36.8|0", device.Query("SELECT GroupName||'|'||Latitude||'|'||Longitude||'|'||IsSynced FROM SavingsGroup WHERE GroupNo < 0 AND GroupName = 'Umoja'"));
+            Assert.Equal("Baraka|-0.51234|35.27|0", device.Query("SELECT GroupName||'|'||Latitude||'|'||Longitude||'|'||IsSynced FROM SavingsGroup WHERE GroupNo < 0 AND GroupName = 'Baraka'"));
         }
 
         [Fact]
@@ -83,7 +77,7 @@ namespace Alnetor.Tests.Jobs
             Assert.Contains("== SavingsGroupListingView", device.Last);
             Assert.Contains("\"Umoja Women\"", device.Last);
             Assert.Equal($"Umoja Women|30|{new DateTime(2023, 6, 15).Ticks}|-0.5|37.25|0",
-                Db(device, "SELECT GroupName||'|'||MembersAtFormation||'|'||DateFirstTrained||'|'||Latitude||'|'||Longitude||'|'||IsSynced FROM SavingsGroup"));
+                device.Query("SELECT GroupName||'|'||MembersAtFormation||'|'||DateFirstTrained||'|'||Latitude||'|'||Longitude||'|'||IsSynced FROM SavingsGroup"));
         }
 
         [Fact]
@@ -95,7 +89,7 @@ namespace Alnetor.Tests.Jobs
 
             Assert.Contains("toast: Group Baraka deleted.", device.Last);
             Assert.DoesNotContain("Baraka", device.Last.Replace("toast: Group Baraka deleted.", ""));
-            Assert.Equal("1", Db(device, "SELECT IsDeleted FROM SavingsGroup WHERE GroupName = 'Baraka'"));
+            Assert.Equal("1", device.Query("SELECT IsDeleted FROM SavingsGroup WHERE GroupName = 'Baraka'"));
 
             device.Run(Start(device).Concat(new[] { "tap dashboardGroupList", "item list 0" }).ToArray());
             Assert.Contains("\"Umoja - 1001\"", device.Last);

@@ -30,12 +30,6 @@ namespace Alnetor.Tests.Jobs
             "tap DialogNo", "tap Tab3Title", "type fieldValue[2] Under the tree", "tap ReturnToIdle", "tap toolbarButton", "tap toolbarButton"
         };
 
-        private static string Db(DeviceSession device, string sql)
-        {
-            using var connection = new SQLite.SQLiteConnection(device.DbPath);
-            return connection.ExecuteScalar<string>(sql);
-        }
-
         [Fact]
         public void J15_SyncUploadsTheNewGroupAndDataset_TheyTakeTheServerIds_AndComeBackOnAFreshInstall()
         {
@@ -46,12 +40,12 @@ namespace Alnetor.Tests.Jobs
             const string Stored = "SELECT g.GroupName||'|'||(g.GroupNo > 0)||g.IsSynced||(c.IdOnServer > 0)||c.IsSynced||(d.IdOnServer > 0)"
                                   + "||d.IsSynced||'|'||d.RegisteredWomen||'|'||s.Value FROM SavingsGroup g JOIN Cycle c ON c.GroupId = g.IdOnServer"
                                   + " JOIN CycleGroupData d ON d.CycleId = c.IdOnServer JOIN StandardDefinedField s ON s.GroupDataId = d.IdOnServer";
-            Assert.Equal("Umoja|111111|12|Under the tree", Db(device, Stored));
+            Assert.Equal("Umoja|111111|12|Under the tree", device.Query(Stored));
 
             device.Reinstall();
             device.Run(device.Login("ann").Concat(new[] { "tap dashboardSync", "tap dashboardGroupList" }).ToArray());
             Assert.Contains("- TextView \"Umoja\"\n      - TextView \"Synced\"", device.Last);
-            Assert.Equal("Umoja|111111|12|Under the tree", Db(device, Stored));
+            Assert.Equal("Umoja|111111|12|Under the tree", device.Query(Stored));
         }
 
         [Fact]
@@ -64,7 +58,7 @@ namespace Alnetor.Tests.Jobs
             Assert.Contains("syncLblValueValue TextView \"Umoja\"", device.Last);
             Assert.Contains("syncErrors TextView \"A group named 'Umoja' already exists.\"", device.Last);
             // the sync stopped before the group download, which would have replaced the refused local group
-            Assert.Equal("1", Db(device, "SELECT count(*) FROM SavingsGroup WHERE GroupNo < 0 AND NOT IsSynced"));
+            Assert.Equal("1", device.Query("SELECT count(*) FROM SavingsGroup WHERE GroupNo < 0 AND NOT IsSynced"));
         }
 
         [Fact]
@@ -78,7 +72,7 @@ namespace Alnetor.Tests.Jobs
                 .ToArray());
             Assert.Contains(device.Screens, s => s.Contains("download_groups CheckBox") && s.Contains("No groups to display."));
             Assert.Contains("- TextView \"Umoja\"\n      - TextView \"Synced\"", device.Last);
-            Assert.Equal("1", Db(device, "SELECT count(*) FROM SavingsGroup WHERE GroupNo > 0 AND IsSynced"));
+            Assert.Equal("1", device.Query("SELECT count(*) FROM SavingsGroup WHERE GroupNo > 0 AND IsSynced"));
         }
 
         [Fact]
@@ -93,7 +87,7 @@ namespace Alnetor.Tests.Jobs
             device.Run(device.Login("ann").Concat(new[] { "tap dashboardSync", "tap Update" }).ToArray());
             Assert.Contains("- TextView \"Please update the app.\"\n  - Button \"Update\"", device.Screens[^2]);
             Assert.DoesNotContain("== dialog", device.Last);
-            Assert.Equal("0", Db(device, "SELECT count(*) FROM Trainer"));
+            Assert.Equal("0", device.Query("SELECT count(*) FROM Trainer"));
         }
 
         [Fact]
