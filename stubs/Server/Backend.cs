@@ -194,7 +194,19 @@ namespace Alnetor.Server
 
         public JsonObject Groups(SeedUser user, int offSet, int rowCount)
         {
-            lock (_lock) return Reply(100, "", new { groups = GroupsOf(user).Skip(offSet).Take(rowCount).ToList() });
+            JsonObject reply;
+            lock (_lock) reply = Reply(100, "", new { groups = GroupsOf(user).Skip(offSet).Take(rowCount).ToList() });
+            // The upload carries a multiple-choice Sdf answer as its option texts ("Crops, Crafts"); the app stores and reads
+            // the option ids ("8,10"), so the download hands those back.
+            var options = (Project(user)["screens"]?["sdfModel"]?["CategoryList"]?.AsArray() ?? new JsonArray())
+                .SelectMany(category => category["sdfList"].AsArray()).Where(field => (string)field["type"] == "select")
+                .ToDictionary(field => (int)field["id"], field => field["OptionList"].AsArray());
+            foreach (var sdf in reply["groups"].AsArray().SelectMany(g => g["cycles"].AsArray()).SelectMany(c => c["groupData"].AsArray())
+                         .SelectMany(d => d["sdfData"]?.AsArray() ?? new JsonArray()))
+                if (options.TryGetValue((int)sdf["id"], out var optionList) && (string)sdf["value"] is { Length: > 0 } texts)
+                    sdf["value"] = string.Join(",", texts.Split(',').Select(text => optionList
+                        .FirstOrDefault(option => (string)option["Value"] == text.Trim())?["id"]?.ToString() ?? text.Trim()));
+            return reply;
         }
 
         private JsonObject Project(SeedUser user) =>

@@ -11,7 +11,7 @@ namespace Alnetor.Tests.Jobs
     public class SyncJobsTests
     {
         /// <summary>A new group from the dashboard, saved without a location; then the prompt's button.</summary>
-        private static string[] NewGroup(string name, string then) => new[]
+        internal static string[] NewGroup(string name, string then) => new[]
         {
             "tap dashboardNewGroup", "type addGroupEditTextName " + name, "tap addGroupTextViewGroupTrainedBy", "tap tvtrainername 0",
             "tap addGroupTextViewDateOfTraining", "type datePicker1 2020-03-01", "tap btnDone", "type addGroupEditTextNoOfMember 20",

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using System.Runtime.CompilerServices;
@@ -23,7 +24,10 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation
 		private MvxCommand _setGroupsListVisibleCommand;
 		private MvxCommand _addDataSet;
 
-		public readonly ListFilterHelper<ISavingsGroup> SavingsGroupFilter;
+		// Matches the formatted group number or the name, case-insensitively, as the group list's search does.
+		public readonly ListFilterHelper<ISavingsGroup> SavingsGroupFilter = new ListFilterHelper<ISavingsGroup>((filter, groups) => groups
+			.Where(g => g.GroupNo.ToMisNumber().ToLower().Contains(filter.ToLower()) || g.GroupName.ToLower().Contains(filter.ToLower()))
+			.ToList());
 
 		private string _filterText;
 		private int _selectedGroupId;

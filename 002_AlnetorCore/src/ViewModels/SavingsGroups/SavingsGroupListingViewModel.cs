@@ -718,7 +718,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
         /// <summary>
         /// Deletion is a soft delete. The owning cycle and the dataset are flagged with
         /// SystemStatus 1 and IsDeleted, then the cycle is saved together with the group through
-        /// the nested saver. This requires SelectedDataset, Cycles and SavingsGroup from an earlier
+        /// the nested saver as a local change, so the next sync uploads it. This requires SelectedDataset, Cycles and SavingsGroup from an earlier
         /// GetDatasets.
         /// </summary>
         public async Task DeleteDataset()
@@ -740,7 +740,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 gd.SystemStatus = 1;
                 gd.IsDeleted = true;
 
-                await service.SaveAsync(cycles, SavingsGroup);
+                await service.SaveAsync(cycles, SavingsGroup, isServerRecord: false);
 
                 infoMessage = string.Format(Resources.DeleteDataseSuccess, SelectedDataset.CollectionDate.ToString("d"));
 
