@@ -86,15 +86,18 @@ namespace Alnetor.Tests.Jobs
 
         /// <summary>
         /// The commands from the app's start to the dashboard for a seed user (password "user-pass"): the language at first
-        /// launch, the MIS list refreshed and its mis-th entry picked, and for a user with several profiles the first one.
+        /// launch, the MIS list refreshed and its mis-th entry picked, and for a user with several profiles the trainer-th one
+        /// (of those the search finds, if one is typed).
         /// </summary>
-        public string[] Login(string user, int mis = 0, string password = null, int trainer = 0)
+        public string[] Login(string user, int mis = 0, string password = null, int trainer = 0, string search = null)
         {
             var commands = new List<string>();
             if (!File.Exists(Path.Combine(AppFolder, "shared_prefs", "default_preferences.xml")))
                 commands.Add("tap btnConfirm");
             commands.AddRange(new[] { "tap refreshMisButton", "item misListView " + mis, "type misLoginUsername " + user,
                 "type misLoginPassword " + (password ?? user + "-pass"), "tap misBtnLogin" });
+            if (search != null)
+                commands.Add("type search_query_edit_text " + search);
             if (user == "ben")
                 commands.AddRange(new[] { "item search_result_listview " + trainer, "tap btnConfirm" });
             return commands.ToArray();

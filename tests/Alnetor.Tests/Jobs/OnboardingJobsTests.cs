@@ -66,7 +66,9 @@ namespace Alnetor.Tests.Jobs
         public void J5_ProfilePickedAtLogin_UserWithoutProfileSeesTheMessageAndLogsOut()
         {
             using var device = new DeviceSession();
-            device.Run(device.Login("ben", trainer: 1));
+            device.Run(device.Login("ben", search: "super"));
+            Assert.Contains("search_query_edit_text EditText \"super\"", device.Screens[^3]);
+            Assert.DoesNotContain("\"Ben Otieno\"", device.Screens[^3]);
             Assert.Contains("\"Ben Otieno (Supervisor)\"", device.Screens[^2]);
             Assert.Contains("== DashboardView", device.Last);
             Assert.Equal(103, SessionTrainer);
@@ -82,7 +84,8 @@ namespace Alnetor.Tests.Jobs
             using var device = new DeviceSession();
             // the profiles to switch to come with a sync
             device.Run(device.Login("ben", trainer: 1).Concat(new[] { "tap dashboardSync", "tap dashboardSwitchTrainer",
-                "item search_result_listview 1", "tap btnConfirm" }).ToArray());
+                "type search_query_edit_text xyz", "type search_query_edit_text otieno", "item search_result_listview 0", "tap btnConfirm" }).ToArray());
+            Assert.Contains(device.Screens, s => s.Contains("\"xyz\"") && s.Contains("empty_text_view TextView \"No results found.\""));
             Assert.Contains("tvSelectedTrainerName TextView \"Ben Otieno\"", device.Screens[^2]);
             Assert.Equal(102, SessionTrainer);
         }

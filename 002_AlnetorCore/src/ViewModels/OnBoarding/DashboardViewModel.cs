@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MvvmCross.Core.ViewModels;
 using Alnetor.Core.Database.Models.Trainers;
+using Alnetor.Core.Helpers;
 using Alnetor.Core.Enums;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services;
@@ -21,7 +23,11 @@ namespace Alnetor.Core.ViewModels.OnBoarding
     /// </summary>
     public class DashboardViewModel : SyncViewModel
     {
+        private readonly ListFilterHelper<Trainer> _trainerFilter = new ListFilterHelper<Trainer>((filter, trainers) => trainers
+            .Where(t => t.Name.ToLower().Contains(filter.ToLower())).ToList());
         private List<Trainer> _trainers;
+        private List<Trainer> _allTrainers;
+        private string _trainerFilterText;
         private bool _showTrainerList;
         private MvxAsyncCommand<int> _confirmProfileSwitchCommand;
 
@@ -40,6 +46,21 @@ namespace Alnetor.Core.ViewModels.OnBoarding
             set { _trainers = value; RaisePropertyChanged(() => Trainers); }
         }
 
+        /// <summary>
+        /// The search text of the profile list: Trainers holds the profiles whose name holds it,
+        /// filtered from the full list each time.
+        /// </summary>
+        public string TrainerFilterText
+        {
+            get { return _trainerFilterText; }
+            set
+            {
+                _trainerFilterText = value;
+                Trainers = _trainerFilter.GetFilteredList(_allTrainers, value);
+                RaisePropertyChanged(() => TrainerFilterText);
+            }
+        }
+
         public bool ShowTrainerList
         {
             get { return _showTrainerList; }
@@ -47,7 +68,7 @@ namespace Alnetor.Core.ViewModels.OnBoarding
             {
                 // read when the list opens: the trainers come with a sync, which may have run since the start
                 if (value)
-                    Trainers = AsyncHelper.RunSync(() => Ioc.Resolve<ITrainersService>().GetAllActiveFieldOfficers());
+                    Trainers = _allTrainers = AsyncHelper.RunSync(() => Ioc.Resolve<ITrainersService>().GetAllActiveFieldOfficers());
                 _showTrainerList = value;
                 RaisePropertyChanged(() => ShowTrainerList);
             }

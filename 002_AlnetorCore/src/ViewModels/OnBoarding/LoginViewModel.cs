@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using RENNOTIA.Mobile.HttpLib.ErrorHandling.Exceptions;
 using Alnetor.Core.Database.Models.OnBoarding;
 using Alnetor.Core.Database.Models.Trainers;
+using Alnetor.Core.Helpers;
 using Alnetor.Core.DataTransferObjects.Onboarding.Login;
 using Alnetor.Core.InversionOfControl;
 using Alnetor.Core.Services;
@@ -25,6 +27,8 @@ namespace Alnetor.Core.ViewModels.OnBoarding
     {
         private readonly IMisService _misService = Ioc.Resolve<IMisService>();
         private readonly IUserService _userService = Ioc.Resolve<IUserService>();
+        private readonly ListFilterHelper<Trainer> _trainerFilter = new ListFilterHelper<Trainer>((filter, trainers) => trainers
+            .Where(t => t.Name.ToLower().Contains(filter.ToLower())).ToList());
         private string _username;
         private string _password;
         private string _loginError;
@@ -32,6 +36,8 @@ namespace Alnetor.Core.ViewModels.OnBoarding
         private Mis _selectedMis;
         private List<Mis> _misList;
         private List<Trainer> _trainers;
+        private List<Trainer> _allTrainers;
+        private string _trainerFilterText;
         private bool _showMisSelectionUi;
         private bool _progressVisible;
         private bool _textChanged;
@@ -101,6 +107,22 @@ namespace Alnetor.Core.ViewModels.OnBoarding
             set { _trainers = value; RaisePropertyChanged(() => Trainers); }
         }
 
+        /// <summary>
+        /// The search text of the trainer list: Trainers holds the offered trainers whose name holds
+        /// it, filtered from the full list each time. TextChanged keeps the search field focused.
+        /// </summary>
+        public string TrainerFilterText
+        {
+            get { return _trainerFilterText; }
+            set
+            {
+                _trainerFilterText = value;
+                Trainers = _trainerFilter.GetFilteredList(_allTrainers, value);
+                RaisePropertyChanged(() => TrainerFilterText);
+                TextChanged = true;
+            }
+        }
+
         public int TrainerId { get; set; }
 
         public bool TextChanged
@@ -152,7 +174,7 @@ namespace Alnetor.Core.ViewModels.OnBoarding
             var dto = response.GetObject(Ioc.Resolve<ICoreJsonService>());
             if (dto.Trainers != null && dto.Trainers.Count > 0)
             {
-                Trainers = dto.Trainers;
+                Trainers = _allTrainers = dto.Trainers;
             }
             else if (dto.User == null || dto.User.TrainerId <= 0)
             {
