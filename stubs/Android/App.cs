@@ -280,6 +280,8 @@ namespace Android.App
         internal string TagName;
         internal bool Resumed;
         internal Dialog DialogCore;
+        // the manager of the last transaction that added it, which may not have run yet
+        internal FragmentHost Manager;
 
         public Bundle Arguments { get; set; }
         public View View { get; internal set; }
@@ -290,6 +292,15 @@ namespace Android.App
 
         internal virtual void DialogDismissed()
         {
+        }
+
+        /// <summary>A dialog fragment's dismiss, as Android does it: the dialog closes, and the fragment is removed after what
+        /// its manager still has pending, so one dismissed before its show has run does not stay.</summary>
+        internal void DismissDialog()
+        {
+            DialogCore?.Dismiss();
+            var manager = Manager;
+            manager?.Commit(new Action[] { () => manager.Remove(this) });
         }
 
         public virtual void OnAttach(Context context)
@@ -473,7 +484,10 @@ namespace Android.App
         }
 
         internal void Add(FragmentCore fragment, int containerId, string tag, bool replace)
-            => Operations.Add(() => Host.Add(fragment, containerId, tag, replace));
+        {
+            fragment.Manager = Host;
+            Operations.Add(() => Host.Add(fragment, containerId, tag, replace));
+        }
 
         public int Commit()
         {
@@ -530,6 +544,6 @@ namespace Android.App
             return transaction.Commit();
         }
 
-        public void Dismiss() => DialogCore?.Dismiss();
+        public void Dismiss() => DismissDialog();
     }
 }

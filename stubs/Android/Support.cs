@@ -74,7 +74,7 @@ namespace Android.Support.V4.App
 
         public void Show(FragmentManager manager, string tag) => Show(manager.BeginTransaction(), tag);
 
-        public void Dismiss() => DialogCore?.Dismiss();
+        public void Dismiss() => DismissDialog();
 
         public void DismissAllowingStateLoss() => Dismiss();
     }

@@ -31,11 +31,13 @@ namespace Alnetor.Tests.Jobs
         };
 
         [Fact]
-        public void J15_SyncUploadsTheNewGroupAndDataset_TheyTakeTheServerIds_AndComeBackOnAFreshInstall()
+        public void J15_SyncUploadsTheNewGroupAndDataset_TheyTakeTheServerIds_AndComeBackOnAFreshInstall_OfflineItSaysSo()
         {
             using var device = new DeviceSession();
-            device.Run(device.Login("ann").Append("tap dashboardSync").Concat(NewGroup("Umoja", "Add dataset")).Concat(Dataset)
-                .Append("tap dashboardSync").ToArray());
+            device.Run(device.Login("ann").Concat(new[] { "tap dashboardSync", "network off", "tap dashboardSync", "tap OK", "network on" })
+                .Concat(NewGroup("Umoja", "Add dataset")).Concat(Dataset).Append("tap dashboardSync").ToArray());
+            Assert.Contains(device.Screens, s => s.Contains("\"No internet connection. Please connect and try again.\"\n  - Button \"OK\"")
+                                                 && !s.Contains("Syncing, please wait..."));
             Assert.Contains("Syncing completed successfully.", device.Last);
             const string Stored = "SELECT g.GroupName||'|'||(g.GroupNo > 0)||g.IsSynced||(c.IdOnServer > 0)||c.IsSynced||(d.IdOnServer > 0)"
                                   + "||d.IsSynced||'|'||d.RegisteredWomen||'|'||s.Value FROM SavingsGroup g JOIN Cycle c ON c.GroupId = g.IdOnServer"
@@ -62,14 +64,13 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J17_DownloadsTheGroupsFromTheGroupList()
+        public void J17_DownloadsTheGroupsFromTheGroupList_IntoTheOpenList()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Append("tap dashboardSync").Concat(NewGroup("Umoja", "Not now")).Append("tap dashboardSync").ToArray());
 
             device.Reinstall();
-            device.Run(device.Login("ann").Concat(new[] { "tap dashboardGroupList", "tap download_groups", "wait 2000", "back", "tap dashboardGroupList" })
-                .ToArray());
+            device.Run(device.Login("ann").Concat(new[] { "tap dashboardGroupList", "tap download_groups", "wait 2000" }).ToArray());
             Assert.Contains(device.Screens, s => s.Contains("download_groups CheckBox") && s.Contains("No groups to display."));
             Assert.Contains("- TextView \"Umoja\"\n      - TextView \"Synced\"", device.Last);
             Assert.Equal("1", device.Query("SELECT count(*) FROM SavingsGroup WHERE GroupNo > 0 AND IsSynced"));

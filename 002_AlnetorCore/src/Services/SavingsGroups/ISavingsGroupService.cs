@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Alnetor.Core.Database.Models.SavingsGroups;
 using Alnetor.Core.Database.Models.SavingsGroups.Interfaces;
 using Alnetor.Core.InversionOfControl;
+using Alnetor.Core.Services.Syncing;
 using Alnetor.Core.Services.Syncing.DownSync;
 using Alnetor.Core.Enums.Syncing;
 using Alnetor.Core.Database.Models.Settings;
@@ -19,9 +20,9 @@ namespace Alnetor.Core.Services.SavingsGroups
     {
         /// <summary>
         /// Performs the downloading and saving of data that corresponds to relationships 
-        /// between savings groups and other entities
+        /// between savings groups and other entities; the listener follows the download's state
         /// </summary>
-        Task DownloadDataAsync();
+        Task DownloadDataAsync(ISyncStateListener syncStateListener);
 
         [Obsolete("Bad, no good, buggy code.")]
         Task SaveAsync(SavingsGroup group, bool isServerecoord = false);

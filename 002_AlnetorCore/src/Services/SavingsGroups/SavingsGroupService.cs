@@ -31,9 +31,9 @@ namespace Alnetor.Core.Services.SavingsGroups
     using Alnetor.Core.ViewModels.SavingsGroups;
     internal class SavingsGroupService : ServicesBase, ISavingsGroupService, IDownSyncProvider
     {
-        public async Task DownloadDataAsync()
+        public async Task DownloadDataAsync(ISyncStateListener syncStateListener)
         {
-            await Resolver.Resolve<ISyncService>().DownloadAsync<SavingsGroupsDto, SavingsGroup>(this, null);
+            await Resolver.Resolve<ISyncService>().DownloadAsync<SavingsGroupsDto, SavingsGroup>(this, new List<ISyncStateListener> { syncStateListener });
         }
         public async Task SaveAsync(SavingsGroup group, bool isServerRecord = false)
         {

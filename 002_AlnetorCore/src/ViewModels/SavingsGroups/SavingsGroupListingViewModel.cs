@@ -30,7 +30,7 @@ using Resources = Alnetor.Core.AppResources;
 
 namespace Alnetor.Core.ViewModels.SavingsGroups
 {
-    public class SavingsGroupListingViewModel : MvxViewModel, IViewModelsWithDialogs, IEditLauncherViewModel
+    public class SavingsGroupListingViewModel : MvxViewModel, IViewModelsWithDialogs, IEditLauncherViewModel, ISyncStateListener
     {
         #region fields
 
@@ -577,7 +577,12 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
 
                     case SynchronizationStates.SyncingSucceeded:
                         {
-                            HideProgressDialog(() => HeaderType = GroupListingHeaderType.None);
+                            // The list then shows the downloaded groups.
+                            HideProgressDialog(() =>
+                            {
+                                HeaderType = GroupListingHeaderType.None;
+                                AsyncHelper.RunSync(RefreshGroupsAsync);
+                            });
                             break;
                         }
 
@@ -600,7 +605,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 Task.Run(async () =>
                 {
                     // download new and renewed groups from the server
-                    await savingsGroupService.DownloadDataAsync();
+                    await savingsGroupService.DownloadDataAsync(this);
                 });
             }
         }

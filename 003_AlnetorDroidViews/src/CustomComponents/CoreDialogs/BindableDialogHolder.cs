@@ -28,7 +28,7 @@ namespace Alnetor.Droid.Views.CustomComponents.CoreDialogs
 
         /// <summary>
         /// When set, an open alert stays when the view model moves on to a state that is not an
-        /// alert (a progress overlay, or none); it then closes only through its buttons or a hidden
+        /// alert (a shown progress overlay, or none); it then closes only through its buttons or a hidden
         /// alert state.
         /// </summary>
         public bool PreventAlertReset { get; set; }
@@ -52,7 +52,8 @@ namespace Alnetor.Droid.Views.CustomComponents.CoreDialogs
             {
                 ShowAlert(dialogs.AlertDialog);
             }
-            else if (isAlert || !PreventAlertReset)
+            // a hidden progress state only takes the progress away: an alert that took its place stays
+            else if (isAlert || !PreventAlertReset && dialogs?.ProgressDialog?.ProgressVisible != false)
             {
                 CloseAlert();
             }
