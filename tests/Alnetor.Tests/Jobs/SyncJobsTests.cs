@@ -101,12 +101,15 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J20_ShowsTheAboutBoxWithTheAppAndCoreVersions()
+        public void J20_ShowsTheAboutBoxWithTheAppAndCoreVersions_AndWhenItWasBuilt()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Append("tap dashboardAbout").ToArray());
             Assert.Contains("== dialog About\n  - TextView \"App version: " + typeof(Alnetor.Droid.Setup).Assembly.GetName().Version
                             + "\\nCore version: " + typeof(Alnetor.Core.App).Assembly.GetName().Version + "\\nBuild time: ", device.Last);
+            // the build time comes from the automatic version, in the app's culture (a fixed version gives 1 January 2000)
+            var built = System.Text.RegularExpressions.Regex.Match(device.Last, "Build time: ([^\"]+)\"").Groups[1].Value;
+            Assert.True(DateTime.Parse(built) > new DateTime(2020, 1, 1), built);
         }
     }
 }
