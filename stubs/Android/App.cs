@@ -60,7 +60,12 @@ namespace Android.App
         internal static void Launch(Intent intent)
         {
             if (intent.Component == null)
-                return; // a system screen (settings): the device has none
+            {
+                // a system screen (settings) or a page to view: the device has none, and shows what it was asked to view
+                if (intent.Data != null)
+                    lock (Intent.Viewed) Intent.Viewed.Add(intent.Data.ToString());
+                return;
+            }
             Looper.MainLooper.Post(() =>
             {
                 var current = Top;

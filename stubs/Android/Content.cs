@@ -21,7 +21,13 @@ namespace Android.Content
         public Resources Resources { get; } = new Resources();
         public Context ApplicationContext => Android.App.Application.Context ?? this;
 
+        private static string _package;
+
         public string GetString(int resId) => Resources.GetString(resId);
+
+        /// <summary>The app's package, as its manifest (beside the app's resources) names it.</summary>
+        public string PackageName => _package ??= XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml"))
+            .Root.Attribute("package").Value;
 
         public virtual void StartActivity(Intent intent) => Android.App.Activity.Launch(intent);
 
@@ -46,13 +52,24 @@ namespace Android.Content
             Component = type;
         }
 
+        public const string ActionView = "android.intent.action.VIEW";
+
         public Intent(string action)
         {
             Action = action;
         }
 
+        public Intent(string action, Android.Net.Uri uri) : this(action)
+        {
+            Data = uri;
+        }
+
+        /// <summary>The device shows the pages the app asked to view since its last screen.</summary>
+        public static List<string> Viewed { get; } = new List<string>();
+
         public Type Component { get; }
         public string Action { get; }
+        public Android.Net.Uri Data { get; }
         public ActivityFlags Flags { get; private set; }
 
         /// <summary>What the MvvmCross presenter hands to the activity it starts (the view model request).</summary>

@@ -1,6 +1,6 @@
 // Stand-in for Android: Android.Graphics, Android.Text, Android.Util, Android.Webkit and
 // Android.Locations (the location manager reports the fix the device is given) and Android.Net (the device's
-// network, which the device can switch off).
+// network, which the device can switch off, and Uri).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -164,5 +164,19 @@ namespace Android.Net
     public class NetworkInfo : Java.Lang.Object
     {
         public bool IsConnected => true;
+    }
+
+    public class Uri : Java.Lang.Object
+    {
+        private readonly string _text;
+
+        private Uri(string text)
+        {
+            _text = text;
+        }
+
+        public static Uri Parse(string uriString) => new Uri(uriString);
+
+        public override string ToString() => _text;
     }
 }

@@ -216,6 +216,12 @@ namespace Android.Device
                     _out.WriteLine("toast: " + toast);
                 Toast.Shown.Clear();
             }
+            lock (Intent.Viewed)
+            {
+                foreach (var page in Intent.Viewed)
+                    _out.WriteLine("view: " + page);
+                Intent.Viewed.Clear();
+            }
             _out.WriteLine(".");
             _out.Flush();
         }

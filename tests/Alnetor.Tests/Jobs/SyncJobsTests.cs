@@ -77,7 +77,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J18_VersionFlag3BlocksTheSyncWithTheServersMessage()
+        public void J18_VersionFlag3BlocksTheSyncWithTheServersMessage_UpdateOpensTheStorePage()
         {
             var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
             seed["versioning"]["default"] = new JsonObject { ["flag"] = 3, ["message"] = "Please update the app." };
@@ -88,6 +88,7 @@ namespace Alnetor.Tests.Jobs
             device.Run(device.Login("ann").Concat(new[] { "tap dashboardSync", "tap Update" }).ToArray());
             Assert.Contains("- TextView \"Please update the app.\"\n  - Button \"Update\"", device.Screens[^2]);
             Assert.DoesNotContain("== dialog", device.Last);
+            Assert.Contains("view: market://details?id=alnetor.droid", device.Last);
             Assert.Equal("0", device.Query("SELECT count(*) FROM Trainer"));
         }
 

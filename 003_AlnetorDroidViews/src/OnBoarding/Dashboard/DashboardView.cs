@@ -23,6 +23,7 @@ namespace Alnetor.Droid.Views.OnBoarding.Dashboard
     {
         private const string DialogFragmentTag = "DashboardDialogFragmentTag";
         private bool _showTrainerList;
+        private bool _handleAppStore;
 
         /// <summary>
         /// Bound to the view model: true opens the field officer list, which resets it on close.
@@ -36,6 +37,23 @@ namespace Alnetor.Droid.Views.OnBoarding.Dashboard
                 if (value)
                 {
                     ShowDialog(new SecondTrainerSelection());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Bound to the view model: true (Update, when the server no longer takes this version) opens
+        /// the app's store page.
+        /// </summary>
+        public bool HandleAppStore
+        {
+            get { return _handleAppStore; }
+            set
+            {
+                _handleAppStore = value;
+                if (value)
+                {
+                    StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + PackageName)));
                 }
             }
         }
@@ -70,6 +88,7 @@ namespace Alnetor.Droid.Views.OnBoarding.Dashboard
             var set = this.CreateBindingSet<DashboardView, DashboardViewModel>();
             set.Bind(Dialogs).For(d => d.Dialogs).To(vm => vm.CoreDialogs);
             set.Bind(this).For(v => v.ShowTrainerList).To(vm => vm.ShowTrainerList);
+            set.Bind(this).For(v => v.HandleAppStore).To(vm => vm.HandleAppStore);
             set.Bind(groupList).For("Click").To(vm => vm.ShowGroupListCommand);
             set.Bind(newGroup).For("Click").To(vm => vm.AddGroupCommand);
             set.Bind(addDataset).For("Click").To(vm => vm.AddDatasetCommand);
