@@ -88,7 +88,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
                     await DatabaseService.RunQueryAsync($@"Delete from {new AppDictionary().TableName}");
                     foreach (var appDictionary in results)
                     {
-                        DatabaseService.SaveAsync(appDictionary);
+                        await DatabaseService.SaveAsync(appDictionary);
                     }
                 }
                 catch (Exception e)
