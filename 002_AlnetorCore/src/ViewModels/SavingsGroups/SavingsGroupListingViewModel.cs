@@ -723,8 +723,8 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
         /// <summary>
         /// Deletion is a soft delete. The owning cycle and the dataset are flagged with
         /// SystemStatus 1 and IsDeleted, then the cycle is saved together with the group through
-        /// the nested saver as a local change, so the next sync uploads it. This requires SelectedDataset, Cycles and SavingsGroup from an earlier
-        /// GetDatasets.
+        /// the nested saver as a local change, so the next sync uploads it. This requires
+        /// SelectedDataset, Cycles and SavingsGroup from an earlier GetDatasets.
         /// </summary>
         public async Task DeleteDataset()
         {
