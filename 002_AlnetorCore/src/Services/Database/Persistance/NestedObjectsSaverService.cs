@@ -50,7 +50,7 @@ namespace Alnetor.Core.Services.Database.Persistance
             foreach (var childCollection in model.GetType()
                 .GetProperties()
                 .Where(prop => prop.PropertyType.GenericTypeArguments.Length > 0)
-                .Select(a => a.PropertyType)
+                .Select(a => a.PropertyType.GenericTypeArguments[0])
                 .ToList())
             {
                 var fk = GetForeignKeyField(childCollection, model.GetType());
@@ -86,7 +86,7 @@ namespace Alnetor.Core.Services.Database.Persistance
             foreach (var childCollection in model.GetType()
                 .GetProperties()
                 .Where(prop => prop.PropertyType.GenericTypeArguments.Length > 0)
-                .Select(a => a.PropertyType)
+                .Select(a => a.PropertyType.GenericTypeArguments[0])
                 .ToList())
             {
                 var fk = GetForeignKeyField(childCollection, model.GetType());
@@ -205,20 +205,15 @@ namespace Alnetor.Core.Services.Database.Persistance
 
                     // Children of a CycleGroupData bypass the timestamp check: when the parent
                     // matches the last saved CycleGroupData they copy its Modified, SystemStatus
-                    // and IsDeleted and are always saved; when it does not match, incomingIsNewer
-                    // stays false and the child is skipped.
-                    if(parent != null && parent.GetType() == typeof(CycleGroupData))
+                    // and IsDeleted and are always saved; otherwise the usual timestamp check
+                    // applies.
+                    if(parent != null && parent.GetType() == typeof(CycleGroupData)
+                        && holdCycleGroupData != null && parent.IdOnServer == holdCycleGroupData.IdOnServer)
                     {
-                        if(holdCycleGroupData != null)
-                        {
-                            if (parent.IdOnServer == holdCycleGroupData.IdOnServer)
-                            {
-                                incomingIsNewer = true;
-                                model.Modified = holdCycleGroupData.Modified;
-                                model.SystemStatus = holdCycleGroupData.SystemStatus;
-                                model.IsDeleted = holdCycleGroupData.IsDeleted;
-                            }
-                        }
+                        incomingIsNewer = true;
+                        model.Modified = holdCycleGroupData.Modified;
+                        model.SystemStatus = holdCycleGroupData.SystemStatus;
+                        model.IsDeleted = holdCycleGroupData.IsDeleted;
                     }
                     else
                     {
@@ -264,6 +259,10 @@ namespace Alnetor.Core.Services.Database.Persistance
                         }
 
                         newVersions.Add(model);
+                    }
+                    else if (model.GetType() == typeof(CycleGroupData))
+                    {
+                        holdCycleGroupData = null;
                     }
                     // call self for nested collections
                     var childCollections = item.GetType()
