@@ -326,7 +326,8 @@ namespace Alnetor.Core.Services.OnBoarding.Users
 
                 if (userExistedOffline && onlineLoginResponse.IsSuccessStatus)
                 {
-                    return onlineLoginResponse;
+                    var existingLoginDto = onlineLoginResponse.GetObject(_coreJsonService);
+                    return await HandleUserLoginAsync(existingLoginDto?.User, onlineLoginResponse, existingLoginDto?.Token);
                 }
                 if (userExistedOffline && !onlineLoginResponse.IsSuccessStatus)
                 {
@@ -341,7 +342,8 @@ namespace Alnetor.Core.Services.OnBoarding.Users
                     // duplicates.
                     await StoreUserCredentialLocally(onlineLoginResponse);
 
-                    return onlineLoginResponse;
+                    var newLoginDto = onlineLoginResponse.GetObject(_coreJsonService);
+                    return await HandleUserLoginAsync(newLoginDto?.User, onlineLoginResponse, newLoginDto?.Token);
                 }
                 if (!userExistedOffline && !onlineLoginResponse.IsSuccessStatus)
                 {
@@ -373,7 +375,10 @@ namespace Alnetor.Core.Services.OnBoarding.Users
         private async Task StoreUserCredentialLocally(ServerResponse<LoginDto> loginDto)
         {
             var loginResponse = loginDto.GetObject(_coreJsonService);
-            await SaveUser(loginResponse.User);
+            if (loginResponse?.User != null)
+            {
+                await SaveUser(loginResponse.User);
+            }
         }
 
 
@@ -387,7 +392,10 @@ namespace Alnetor.Core.Services.OnBoarding.Users
                     return dto;
                 }
                 var loginResponse = dto.GetObject(_coreJsonService);
-                await SaveUser(loginResponse.User);
+                if (loginResponse?.User != null)
+                {
+                    await SaveUser(loginResponse.User);
+                }
                 return dto;
             }
             catch (Exception e)
