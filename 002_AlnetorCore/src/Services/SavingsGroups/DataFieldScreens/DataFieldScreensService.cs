@@ -379,6 +379,8 @@ namespace Alnetor.Core.Services.SavingsGroups.DataFieldScreens
 
                 foreach (var localPrivateNetwork in allOfflineNdfPrivateNetworkRecords)
                 {
+                    onlinePrivateNetworkCategories.Clear();
+                    onlinePrivateNetworkScreenFields.Clear();
                     bool pnFoundOnline = false;
                     PrivateNetwork onlinePrivateNetwork = null;
                     // Local and server networks are matched by IdOnServer. onlinePrivateNetwork
@@ -410,7 +412,7 @@ namespace Alnetor.Core.Services.SavingsGroups.DataFieldScreens
                     }
 
                     // A null category list from a vanished network sends this call down the
-                    // delete-everything branch for the records gathered so far.
+                    // delete-everything branch for this network's records.
                     this.DeleteOnlineDeleteNetworkRecordsLocally(
                         ScreenType.Ndf,
                         onlinePrivateNetwork?.Categories,
