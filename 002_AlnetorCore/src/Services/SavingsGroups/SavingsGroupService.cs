@@ -340,7 +340,9 @@ namespace Alnetor.Core.Services.SavingsGroups
                     await MvvmCross.Platform.Mvx.Resolve<IDatabaseService>().GetSingleAsync<StandardDefinedField>(
                         CriteriaBuilder.New()
                             .Add("FieldId",
-                                screenField.FieldId, ConjunctionsEnum.And))
+                                screenField.FieldId, ConjunctionsEnum.And)
+                            .Add("GroupDataId",
+                                screenField.GroupDataId, ConjunctionsEnum.And))
                 );
 
 
@@ -483,7 +485,9 @@ namespace Alnetor.Core.Services.SavingsGroups
                     await MvvmCross.Platform.Mvx.Resolve<IDatabaseService>().GetSingleAsync<NetworkDefinedFields>(
                         CriteriaBuilder.New()
                             .Add("FieldId",
-                                screenField.FieldId, ConjunctionsEnum.And))
+                                screenField.FieldId, ConjunctionsEnum.And)
+                            .Add("GroupDataId",
+                                screenField.GroupDataId, ConjunctionsEnum.And))
                 );
 
 
