@@ -9,10 +9,12 @@ using Alnetor.Core.Database.Models.SavingsGroups.Interfaces;
 using Alnetor.Core.Services.Database;
 using Alnetor.Core.Services.Reports;
 using Alnetor.Core.Services.SavingsGroups;
+using Alnetor.Core.Services.Synchronization.Download;
 using Alnetor.Core.Enums;
 using Alnetor.Core.ViewModels.DatasetManipulation;
 using Alnetor.Core.ViewModels.DatasetManipulation.Contents;
 using MvvmCross.Platform;
+using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
 using TalbeZo.Forms.Rules;
 using Xunit;
 
@@ -33,6 +35,18 @@ namespace Alnetor.Tests.Core
             Assert.True(date.IsValid);
             date.Value = day.ToString("MM/dd/yyyy");
             Assert.False(date.IsValid);
+        }
+
+        [Fact]
+        public async Task A_downloaded_dataset_keeps_its_user_defined_answer_beside_its_standard_ones()
+        {
+            var holder = new GroupsHolder();
+            holder.Udfs.Add(new StandardDefinedField { FieldId = 14, GroupDataId = 30, Value = "Strong group", ScreenTypeEnum = Alnetor.Core.Enums.Screens.ScreenType.Udf });
+            // the standard answers come with the server's ids
+            holder.Sdfs.AddRange(Enumerable.Range(1, 5).Select(id => new StandardDefinedField { IdOnServer = id, FieldId = 20 + id, GroupDataId = 30, Value = "1" }));
+            await new GroupsDownloadHandler().SaveDownloadResult(holder);
+
+            Assert.Equal("Strong group", (await Mvx.Resolve<IDatabaseService>().GetSingleAsync<StandardDefinedField>(CriteriaBuilder.New().Add("FieldId", 14)))?.Value);
         }
 
         [Fact]

@@ -2,9 +2,15 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Alnetor.Core.Database.Models.SavingsGroups;
+using Alnetor.Core.DataTransferObjects.Onboarding;
+using Alnetor.Core.Services.Api;
+using Alnetor.Core.Services.OnBoarding.Users;
 using Alnetor.Core.Services.SavingsGroups;
+using Alnetor.Core.Services.Synchronization.Download;
 using Alnetor.Core.ViewModels.SavingsGroups;
 using MvvmCross.Platform;
+using RENNOTIA.Mobile.HttpLib;
+using RENNOTIA.Mobile.HttpLib.CallBuilders;
 using Xunit;
 
 namespace Alnetor.Tests.Core
@@ -50,6 +56,27 @@ namespace Alnetor.Tests.Core
             Assert.Equal(new[] { "Tumaini" }, list.SavingsGroups.Select(g => g.GroupName));
             list.FilterText = "";
             Assert.Equal(2, list.SavingsGroups.Count);
+        }
+    
+        [Fact]
+        public async Task A_group_download_the_server_refuses_keeps_the_local_groups()
+        {
+            // a signed-in user's groups, which a download replaces
+            Mvx.Resolve<ISessionProvider>().UserSession = new Session { LocalUserId = Guid.NewGuid(), ProjectId = 11 };
+            await Groups.SaveAsync(new SavingsGroup { GroupName = "Upendo", IdOnServer = -1 });
+            Mvx.RegisterSingleton<IApiService>(new RefusingServer());
+
+            await Assert.ThrowsAsync<DownloadServiceException>(() => Mvx.Resolve<IDownloadService>().GroupsDownload());
+            Assert.Equal(new[] { "Upendo" }, (await Groups.GetAllProjectGroupsAsync()).Select(g => g.GroupName));
+        }
+
+        /// <summary>The server's answer to a session it no longer knows.</summary>
+        private class RefusingServer : IApiService
+        {
+            public Task<ServerResponse<T>> CallAsync<T>(HttpCallArgsBuilder argsBuilder) where T : class, IDtoBase, new() =>
+                Task.FromResult(new ServerResponse<T> { IsSuccessStatus = true, RawResponse = "{\"Result\":401,\"Message\":\"Your session is not valid.\"}" });
+
+            public Task<ServerResponse<T>> CallAsync<T>(string rootUrl, HttpCallArgsBuilder argsBuilder) where T : class, IDtoBase, new() => CallAsync<T>(argsBuilder);
         }
     }
 }

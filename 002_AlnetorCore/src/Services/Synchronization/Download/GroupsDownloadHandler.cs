@@ -20,8 +20,8 @@ namespace Alnetor.Core.Services.Synchronization.Download
         #endregion
 
         /// <summary>
-        /// Fetches everything in a single call starting at offset 0; unlike GetGroups, the result
-        /// code is not checked here.
+        /// Fetches everything in a single call starting at offset 0; the result code is checked
+        /// through GetGroups.
         /// </summary>
         public async Task<SavingsGroupsDto> Download()
         {
@@ -29,7 +29,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
             var rowCount = 20000;
             var offSet = 0;
 
-            var response = await Download($"?offSet={offSet}&rowCount={rowCount}");
+            var response = await GetGroups(offSet, rowCount);
 
             return response;
         }
@@ -237,8 +237,8 @@ namespace Alnetor.Core.Services.Synchronization.Download
 
         /// <summary>
         /// Matches an existing local field by FieldId and GroupDataId and reuses its IdOnServer;
-        /// with no match, the next negative number from the table's IdOnServer column is multiplied
-        /// by -1 and assigned.
+        /// with no match, the next negative number from the table's IdOnServer column is
+        /// assigned.
         /// </summary>
         private async Task SetIdOnServerForExistingStandardDefinedField(StandardDefinedField screenField)
         {
@@ -246,7 +246,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
             {
                 var dbRecord = await DatabaseService.GetSingleAsync<StandardDefinedField>(CriteriaBuilder.New().Add("FieldId", screenField.FieldId).Add("GroupDataId", screenField.GroupDataId));
                 if (dbRecord == null)
-                    screenField.IdOnServer = (await DatabaseService.GetNextNegativeNumber(screenField.TableName, "IdOnServer")) * -1; //Note: Negative Id Strategy
+                    screenField.IdOnServer = await DatabaseService.GetNextNegativeNumber(screenField.TableName, "IdOnServer"); //Note: Negative Id Strategy
                 else
                     screenField.IdOnServer = dbRecord.IdOnServer;
             }
@@ -267,7 +267,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
             {
                 var dbRecord = await DatabaseService.GetSingleAsync<NetworkDefinedFields>(CriteriaBuilder.New().Add("FieldId", screenField.FieldId).Add("GroupDataId", screenField.GroupDataId));
                 if (dbRecord == null)
-                    screenField.IdOnServer = (await DatabaseService.GetNextNegativeNumber(screenField.TableName, "IdOnServer")) * -1; //Note: Negative Id Strategy
+                    screenField.IdOnServer = await DatabaseService.GetNextNegativeNumber(screenField.TableName, "IdOnServer"); //Note: Negative Id Strategy
                 else
                     screenField.IdOnServer = dbRecord.IdOnServer;
             }
