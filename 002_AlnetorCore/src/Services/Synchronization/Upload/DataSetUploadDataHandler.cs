@@ -243,7 +243,7 @@ namespace Alnetor.Core.Services.Synchronization.Upload
                     {
                         // UDF and NDF results are matched by OldId against IdOnServer across all
                         // attached datasets. A result with no match is ignored.
-                        var udf = cycleRecord.GroupData.SelectMany(ds => ds.UdfData)
+                        var udf = cycleRecord.GroupData?.Where(ds => ds.UdfData != null).SelectMany(ds => ds.UdfData)
                                                        .Where(u => u.IdOnServer == result.OldId)
                                                        .FirstOrDefault();
                         if (udf != null)
@@ -255,7 +255,7 @@ namespace Alnetor.Core.Services.Synchronization.Upload
                     }
                     else if (result.EntityType == "ndf")
                     {
-                        var ndf = cycleRecord.GroupData.SelectMany(ds => ds.NdfData)
+                        var ndf = cycleRecord.GroupData?.Where(ds => ds.NdfData != null).SelectMany(ds => ds.NdfData)
                                                        .Where(n => n.IdOnServer == result.OldId)
                                                        .FirstOrDefault();
                         if (ndf != null)
