@@ -93,9 +93,10 @@ namespace Alnetor.Core.Services.Synchronization.Upload
             }
             catch (Exception e)
             {
-                // Errors are logged and swallowed, so a partial move can leave some cycles still
+                // Errors are logged and rethrown; a partial move can leave some cycles still
                 // under OldId.
                 Ioc.Resolve<ILoggingService>().Error(e);
+                throw;
             }
         }
     }
