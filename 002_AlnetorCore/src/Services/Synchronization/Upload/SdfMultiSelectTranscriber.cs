@@ -47,8 +47,8 @@ namespace Alnetor.Core.Services.Synchronization.Upload
                 }
             }
 
-            // When the screen fields come back null, this Any call has no list to run on.
-            return _multiSelectFields.Any(a => a.IdOnServer == sdf.FieldId);
+            // When the screen fields come back null, no field counts as a multi select.
+            return _multiSelectFields != null && _multiSelectFields.Any(a => a.IdOnServer == sdf.FieldId);
         }
 
         /// <summary>
