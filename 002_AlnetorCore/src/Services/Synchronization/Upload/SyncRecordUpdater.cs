@@ -35,18 +35,29 @@ namespace Alnetor.Core.Services.Synchronization.Upload
             // if any of the records has a failure level of error it's a fail, otherwise it's a success
             if (responseObj.UploadResults != null && responseObj != null)
             {
-                // Each upload result overwrites the record's messages, so only the last result's
-                // messages remain; the error check still looks at every result.
+                // The messages of every upload result are gathered into the record's messages,
+                // and the error check looks at every result.
+                List<RecordUploadMessage> gatheredMessages = null;
+                bool hasUploadResults = false;
                 foreach (var uploadResult in responseObj.UploadResults)
                 {
-                    syncRecordInfo.FailureMessages = uploadResult.FailureMessages;
-                    if (syncRecordInfo.FailureMessages != null)
+                    hasUploadResults = true;
+                    if (uploadResult.FailureMessages != null)
                     {
-                        if (syncRecordInfo.FailureMessages.Any(a => a.FailureLevel == RecordFailureLevels.Error))
+                        if (gatheredMessages == null)
+                        {
+                            gatheredMessages = new List<RecordUploadMessage>();
+                        }
+                        gatheredMessages.AddRange(uploadResult.FailureMessages);
+                        if (uploadResult.FailureMessages.Any(a => a.FailureLevel == RecordFailureLevels.Error))
                         {
                             syncRecordInfo.UploadResult = UpsyncResult.Error;
                         }
                     }
+                }
+                if (hasUploadResults)
+                {
+                    syncRecordInfo.FailureMessages = gatheredMessages;
                 }
             }
 
