@@ -340,7 +340,9 @@ namespace Alnetor.Core.Services.Syncing.DownSync
 			{
 				unRecursableTypes = new Type[]
 				{
-					typeof(string)
+					typeof(string),
+					typeof(DateTime),
+					typeof(DateTimeOffset)
 				};
 			}
 			if (obj == null)
