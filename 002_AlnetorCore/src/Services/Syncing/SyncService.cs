@@ -100,9 +100,9 @@ namespace Alnetor.Core.Services.Syncing
 
         public bool RecordIsSynced(IDbModelsBase record)
         {
-            // A record counts as synced only if it has a server id above zero and its server
-            // timestamp is not later than its local modified time.
-            return record.ServerTimeStamp <= record.Modified && record.IdOnServer > 0;
+            // A record counts as synced only if it has a server id above zero and its local
+            // modified time is not later than its server timestamp.
+            return record.Modified <= record.ServerTimeStamp && record.IdOnServer > 0;
         }
 
         public async Task<List<SyncRecordInfo>> GetUploadQueueAsync(bool clearCache)
@@ -218,6 +218,7 @@ namespace Alnetor.Core.Services.Syncing
                             if (runOnceTransactionAction != null)
                             {
                                 runOnceTransactionAction();
+                                runOnceTransactionAction = null;
                             }
 
                             // Nested collections are saved synchronously, blocking this call, and
@@ -254,10 +255,10 @@ namespace Alnetor.Core.Services.Syncing
                             runOnceTransactionAction: runOnceTransactionAction);
 
                         output.AddRange(result);
-                        // The run-once action is cleared only after a recursion into a
+                        // The run-once action is also cleared after a recursion into a
                         // non-enumerable property, so later siblings at this level do not fire it
                         // again; it is still passed into that recursion, and an enumerable
-                        // property at this level fires it every time it is reached.
+                        // property at this level fires it once and then clears it.
                         runOnceTransactionAction = null;
                     }
                 }
