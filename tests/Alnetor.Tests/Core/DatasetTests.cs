@@ -10,12 +10,15 @@ using Alnetor.Core.Services.Database;
 using Alnetor.Core.Services.Reports;
 using Alnetor.Core.Services.SavingsGroups;
 using Alnetor.Core.Services.Synchronization.Download;
+using Alnetor.Core.Services.Validation;
 using Alnetor.Core.Enums;
 using Alnetor.Core.ViewModels.DatasetManipulation;
 using Alnetor.Core.ViewModels.DatasetManipulation.Contents;
 using MvvmCross.Platform;
 using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
+using TalbeZo.Forms;
 using TalbeZo.Forms.Rules;
+using TalbeZo.Forms.Validation;
 using Xunit;
 
 namespace Alnetor.Tests.Core
@@ -47,6 +50,24 @@ namespace Alnetor.Tests.Core
             await new GroupsDownloadHandler().SaveDownloadResult(holder);
 
             Assert.Equal("Strong group", (await Mvx.Resolve<IDatabaseService>().GetSingleAsync<StandardDefinedField>(CriteriaBuilder.New().Add("FieldId", 14)))?.Value);
+        }
+
+        [Fact]
+        public void A_screen_date_outside_the_range_the_server_gives_is_refused()
+        {
+            var rule = new ScreenFieldsValidationHelper().GetFieldRules(new Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen.StandardScreenDataField
+                { Name = "Last audit", FieldTypeId = "date", ValidationLevel = "error", MinDate = new DateTime(2000, 1, 1), MaxDate = new DateTime(2100, 12, 31) });
+            var rules = new FormValidationRules { FieldRules = new List<FormFieldRules> { rule } };
+            bool Valid(string date)
+            {
+                var field = new FormField { Name = rule.FieldName };
+                field.SetValue(date);
+                return new ValidatorFactory().Create(System.Globalization.CultureInfo.InvariantCulture).Validate(new List<FormField> { field }, rules);
+            }
+
+            Assert.True(Valid("2021-01-15"));
+            Assert.False(Valid("1990-01-01"));
+            Assert.False(Valid("2101-01-01"));
         }
 
         [Fact]

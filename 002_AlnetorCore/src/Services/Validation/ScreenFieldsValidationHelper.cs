@@ -112,7 +112,7 @@ namespace Alnetor.Core.Services.Validation
                 }
                 else if (typeof(TRangeType) == typeof(DateTime?))
                 {
-                    // A date that does not format as yyyy-MM-dd gives null, so no max rule is
+                    // A value that cannot be formatted as a date gives null, so no max rule is
                     // added.
                     maxString = GetDateParsed(maxValue);
                     maxDateTime = (DateTime)(object)maxValue;
@@ -189,15 +189,15 @@ namespace Alnetor.Core.Services.Validation
         }
 
         /// <summary>
-        /// Returns the value in the current culture's short date pattern, or null if it is not in
-        /// yyyy-MM-dd form.
+        /// Returns the value as yyyy-MM-dd, the only form the date validator reads for Min and Max,
+        /// or null if it is not a date.
         /// </summary>
         private string GetDateParsed<TRangeType>(TRangeType value)
         {
             try
             {
-                var parsedDateTime = DateTime.ParseExact(value.ToString(), "yyyy-MM-dd", CultureInfo.CurrentCulture);
-                return parsedDateTime.ToString(CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern);
+                var parsedDateTime = (DateTime)(object)value;
+                return parsedDateTime.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
