@@ -70,7 +70,10 @@ namespace Alnetor.Core.UiTemplates
                         dialogs.AlertDialog.Visible = false;
                         // Reassigning the same instance after changing Visible is what tells the
                         // view model the alert is now hidden.
-                        viewModelsWithDialogs.CoreDialogs = dialogs;
+                        if (ReferenceEquals(viewModelsWithDialogs.CoreDialogs, dialogs))
+                        {
+                            viewModelsWithDialogs.CoreDialogs = dialogs;
+                        }
 
                         // Execute callback only if there's no button.
                         if (buttonClickedCallback != null)
@@ -168,7 +171,10 @@ namespace Alnetor.Core.UiTemplates
                         dialogs.ProgressDialog.ProgressVisible = false;
                         // Goes through HideProgress so the view model receives a new hidden state
                         // rather than relying on the changed flag alone.
-                        dialogs.HideProgress(() => { });
+                        if (ReferenceEquals(viewModelsWithDialogs.CoreDialogs, dialogs))
+                        {
+                            dialogs.HideProgress(() => { });
+                        }
 
                         if (progressDialogActions?.TimeOutAction != null)
                         {
