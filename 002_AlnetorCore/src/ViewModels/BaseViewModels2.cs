@@ -109,9 +109,10 @@ namespace Alnetor.Core.ViewModels
                     {
                         foreach (var item in tempCollection)
                         {
-                            // A null item is added as null.
+                            // A null item is skipped.
                             var vi = item as IValidableModel2;
-                            resultProps.Add(vi);
+                            if (vi != null)
+                                resultProps.Add(vi);
                         }
                     }
                 }
