@@ -79,8 +79,12 @@ namespace Alnetor.Tests.Core
             dataset.Init(ViewModelNavType.New, 7, 0, 0, NavFromModel.GroupList);
             Assert.False(dataset.ValidateAndSaveDataset(AppResources.AcceptAndSave));
             Assert.Contains(ValidationLevel.Error, dataset.ValidationErrors.SelectMany(e => e.Value).Select(e => e.Level));
+            // the group has no trainer, so none is picked for "monitored by"
+            Assert.Contains(AppResources.MonitoredByRequired, dataset.ValidationErrors.SelectMany(e => e.Value).Select(e => e.ErrorMessage));
 
             var cycle = dataset.CycleData;
+            dataset.DatasetTrainerList = new Dictionary<int, string> { { 1, "Ann" } };
+            cycle.SelectedTrainerId = 1;
             cycle.VbtfCycleNumber.Value = "1";
             cycle.VbtfDateStart.Value = DateTime.Today.AddDays(-200).ToString("yyyy-MM-dd");
             cycle.VbtfMembersCount.Value = "20";

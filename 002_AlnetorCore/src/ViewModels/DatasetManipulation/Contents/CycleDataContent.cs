@@ -472,7 +472,7 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents
 
         #region GroupStatus
         [ValidatableField]
-        public string GroupStatus => VbtfGroupStatus?.Value != null ? SelectedGroupStatusId.ToString() : null;
+        public string GroupStatus => !string.IsNullOrEmpty(VbtfGroupStatus?.Value) ? SelectedGroupStatusId.ToString() : null;
         #endregion
 
         #region VbtfGroupStatus
@@ -491,7 +491,7 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents
         #region MonitoredBy
         [ValidatableField]
         [ComplexValidation("InactiveTrainer")]
-        public string MonitoredBy => VbtfMonitoredBy?.Value != null ? SelectedTrainerId.ToString() : null;
+        public string MonitoredBy => !string.IsNullOrEmpty(VbtfMonitoredBy?.Value) ? SelectedTrainerId.ToString() : null;
         #endregion
 
         #region VbtfMonitoredBy
