@@ -71,6 +71,9 @@ namespace Alnetor.Tests.Jobs
                 "type addGroupEditTextNoOfMember 30", "tap addGroupTextViewDateOfTraining", "type datePicker1 2023-06-15", "tap btnDone",
                 "type locationLatitudeEditText 0", "type locationLatitudeFractionEditText 5", "tap locationLatitudeRadioSouth",
                 "type locationLongitudeEditText 37", "type locationLongitudeFractionEditText 25", "tap locationLongitudeRadioEast",
+                "tap ToolbarActionMenuPrimaryButton", "wait 5500",
+                // a latitude of only a minus sign, and no fraction, gives no location: the saved one stays
+                "item list 0", "item lvOptions 0", "type locationLatitudeEditText -", "type locationLatitudeFractionEditText",
                 "tap ToolbarActionMenuPrimaryButton", "wait 5500"
             }).ToArray());
 

@@ -1027,9 +1027,8 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
         #region Location Validations
 
         /// <summary>
-        /// For a migrated group the trainer rule is relaxed so that id 0 passes. The change is made
-        /// on the shared rules object resolved from the validation service, so it stays for later
-        /// validations.
+        /// For a migrated group the trainer rule is relaxed so that id 0 passes. SavingGroup builds
+        /// new rules on each read, so the change applies to this validation only.
         /// </summary>
         public bool ValidateGroup()
         {
@@ -1154,11 +1153,17 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 return;
             }
 
-            // An edit saves at once and shows a five-second confirmation that closes the screen.
+            // An edit saves at once and, when the save succeeds, shows a five-second confirmation
+            // that closes the screen.
             // It never waits on GPS and never offers the add-dataset prompt.
             if (Navmode == ViewModelNavType.Edit)
             {
                 AsyncHelper.RunSync(save);
+                if (DatabaseOperationStatus == DatabaseOperationStatus.Failed)
+                {
+                    ShowAlert("", string.Format(AppResources.SaveGroupFailedText, GroupName.Value, Group.GroupNo), new[] { AppResources.Cancel, AppResources.TryAgain }, null);
+                    return;
+                }
                 ShowAlert(null, GroupChangedSuccessfully, null, GoToGroupList, 5000);
                 return;
             }
@@ -1235,6 +1240,10 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 // The typed sign is stripped because the hemisphere pickers alone decide the sign,
                 // so "-3" with "N/+" selected becomes +3.
                 var backendLat = GroupLatitude.Value.Replace("-", "");
+                if (string.IsNullOrEmpty(backendLat) && string.IsNullOrEmpty(GroupLatitudeFraction.Value))
+                {
+                    return null;
+                }
 
                 if (string.IsNullOrEmpty(GroupLatitudeFraction.Value))
                 {
@@ -1251,6 +1260,10 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 }
 
                 var longLat = GroupLongitude.Value.Replace("-", "");
+                if (string.IsNullOrEmpty(longLat) && string.IsNullOrEmpty(GroupLongitudeFraction.Value))
+                {
+                    return null;
+                }
 
                 if (string.IsNullOrEmpty(GroupLongitudeFraction.Value))
                 {
