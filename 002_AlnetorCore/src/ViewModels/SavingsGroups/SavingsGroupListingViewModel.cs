@@ -200,10 +200,8 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                         }
                         else if (Datasets.Count == 1)
                         {
-                            // With one dataset, the first cycle is paired with it. This relies on
-                            // Cycles[0] being the cycle that owns that dataset, which holds when
-                            // only one cycle has data and it comes first.
-                            GoToDatasetScreen(ViewModelNavType.Edit, SavingsGroup.IdOnServer, Cycles?[0].IdOnServer ?? 0, Datasets?[0].IdOnServer ?? 0, NavFromModel.GroupList);
+                            // With one dataset, it is paired with the cycle that owns it.
+                            GoToDatasetScreen(ViewModelNavType.Edit, SavingsGroup.IdOnServer, Datasets?[0].CycleId ?? 0, Datasets?[0].IdOnServer ?? 0, NavFromModel.GroupList);
                         }
                         else
                         {
