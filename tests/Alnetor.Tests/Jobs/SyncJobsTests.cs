@@ -55,7 +55,9 @@ namespace Alnetor.Tests.Jobs
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Append("tap dashboardSync").Concat(NewGroup("Umoja", "Not now")).Concat(NewGroup("Umoja", "Not now"))
-                .Concat(new[] { "tap dashboardSync", "tap dashboardSyncWarnings" }).ToArray());
+                .Concat(NewGroup("Tumaini", "Not now")).Concat(new[] { "tap dashboardSync", "tap dashboardSyncWarnings" }).ToArray());
+            // of the three queued, the two the server took are counted as uploaded
+            Assert.Contains("dashboardSync Button \"2 records uploaded.\"", device.Screens[^2]);
             Assert.Contains("errorsCountView TextView \"1 Error\"", device.Last);
             Assert.Contains("syncLblValueValue TextView \"Umoja\"", device.Last);
             Assert.Contains("syncErrors TextView \"A group named 'Umoja' already exists.\"", device.Last);

@@ -158,8 +158,8 @@ namespace Alnetor.Core.ViewModels.Syncing
 
         private async Task VerifyVersionAsync()
         {
-            // The dialog opened here is closed only by Sync's finally block or by the command's
-            // error handler.
+            // The dialog opened here is closed by Sync's finally block, by CheckResponseAsync when
+            // it does not sync, or by the command's error handler.
             ShowProgressDialog(AppResources.SyncingPleaseWait);
             await VerifyApiVersionAsync(AppName, AppVersion);
         }
@@ -200,6 +200,7 @@ namespace Alnetor.Core.ViewModels.Syncing
             }
             else if (actionResponse.content.flag == 3)
             {
+                HideProgressDialog();
                 ShowAlert(actionResponse.content.message, new[] { AppResources.Update }, (button) =>
                 {
                     if (button == 0)
@@ -209,6 +210,10 @@ namespace Alnetor.Core.ViewModels.Syncing
                         HandleAppStore = true;
                     }
                 });
+            }
+            else
+            {
+                HideProgressDialog();
             }
         }
 
@@ -262,11 +267,11 @@ namespace Alnetor.Core.ViewModels.Syncing
                 }
                 else
                 {
-                    // Worked example: with 5 queued before and 2 returned, failureCount is 5 - 2 =
-                    // 3, and successCount is 5 - 3 = 2.
-                    var failureCount = currentSyncRecordsCount - SyncRecords.Count;
-                    var successCount = (currentSyncRecordsCount ?? 0) - (failureCount ?? 0);
-                    PostSyncSummary(successCount, failureCount ?? 0);
+                    // Worked example: with 5 queued before and 2 returned, failureCount is 2, and
+                    // successCount is 5 - 2 = 3.
+                    var failureCount = SyncRecords.Count;
+                    var successCount = (currentSyncRecordsCount ?? 0) - failureCount;
+                    PostSyncSummary(successCount, failureCount);
                 }
             }
             catch (Exception exception)
