@@ -74,8 +74,8 @@ namespace Alnetor.Droid
             // starts.
             AsyncHelper.RunSync(() => app.Configure(dbPath, new SQLitePlatformAndroidN()));
             RegisterResolvables();
-            // Returns a new App instance, not the one configured above.
-            return new Core.App();
+            // Returns the App instance configured above.
+            return app;
         }
     }
 
