@@ -52,6 +52,7 @@ namespace Alnetor.Droid.Views
             if (prev != null)
             {
                 dialog = (DatePickerFragment)prev;
+                if (dialog.IsAdded) return;
             }
             else
             {

@@ -290,6 +290,7 @@ namespace Android.App
 
         public Bundle Arguments { get; set; }
         public View View { get; internal set; }
+        public bool IsAdded => Host != null && Host.Fragments.Contains(this);
         public Android.Content.Res.Resources Resources => Host.Resources;
         internal virtual bool ShowsDialog => false;
 
@@ -358,6 +359,8 @@ namespace Android.App
         }
 
         public FragmentCore Find(string tag) => tag == null ? null : _added.LastOrDefault(f => f.TagName == tag);
+
+        public bool Contains(FragmentCore fragment) => _added.Contains(fragment);
 
         public void Commit(IEnumerable<Action> operations)
         {
