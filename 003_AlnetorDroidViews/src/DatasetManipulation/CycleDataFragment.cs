@@ -197,6 +197,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
                 EnableInputViews(DatasetViewModel.CycleData.InputsEnabled, false);
             }
 
+            _cycleDataConfirmed = DatasetViewModel.CycleData.CycleDataConfirmed;
             // Bind fields
             var set = this.CreateBindingSet<CycleDataFragment, DatasetViewModel>();
             set.Bind(this).For(v => v.CycleDataConfirmed).To(vm => vm.CycleData.CycleDataConfirmed);
