@@ -105,7 +105,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
                 layoutParams.Height = minimizeHeight;
                 button.Text = string.Empty;
                 // _errorsBox is set only when the host context implements IErrorsBox.
-                _errorsBox.LogEvent("minimize_error_and_warning_box");
+                _errorsBox?.LogEvent("minimize_error_and_warning_box");
             }
             else
             {
@@ -113,7 +113,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
                 button.SetCompoundDrawablesWithIntrinsicBounds(null, topImage, null, null);
                 layoutParams.Height = ViewGroup.LayoutParams.MatchParent;
                 button.Text = Core.AppResources.Minimise;
-                _errorsBox.LogEvent("maximise_error_and_warning_box");
+                _errorsBox?.LogEvent("maximise_error_and_warning_box");
             }
 
             // The changed layout parameters are assigned again so the new height takes effect.
