@@ -964,8 +964,9 @@ namespace Alnetor.Droid.Views.DatasetManipulation
 
         private void ShiftTabsForward(int nextScreenIndex)
         {
-            // Screens 0 to 2 are always visible together, so no shift is needed for them.
-            if (nextScreenIndex <= 2)
+            // Screens 0 to 2 are always visible together, so no shift is needed for them, nor for
+            // a screen already shown in a tab.
+            if (nextScreenIndex <= 2 || GetTabIndex(_screens[nextScreenIndex].ScreenName) >= 0)
             {
                 return;
             }

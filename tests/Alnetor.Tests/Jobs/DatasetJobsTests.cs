@@ -52,11 +52,13 @@ namespace Alnetor.Tests.Jobs
             {
                 "tap Tab3Title", "type fieldValue[0] 1500", "tap Crops", "tap Crafts", "type fieldValue[2] Under the tree",
                 "tap fieldValue[3]", "item lvOptions 1", "tap fieldValue[4]", "type datePicker1 2021-01-15", "tap btnDone", "tap Yes",
-                "tap ReturnToIdle", "type fieldValue[1] 150", "tap toolbarButton",
+                "tap ReturnToIdle", "tap Tab1Title", "tap ReturnToIdle", "tap ReturnToIdle", "type fieldValue[1] 150", "tap toolbarButton",
                 "type fieldValue[1] 10", "tap toolbarButton", "tap toolbarButton"
             }).ToArray());
 
             Assert.Contains(device.Screens, s => s.Contains("addDatasetSearch EditText \"moj\"") && s.Contains("\"Umoja\"") && !s.Contains("Baraka"));
+            // Next from the Dataset tab to the Sdf and Udf tabs, all three in view, leaves the tab titles as they are
+            Assert.DoesNotContain(device.Screens, s => s.Contains("Tab2Title TextView \"Udf\"") && s.Contains("Tab3Title TextView \"Udf\""));
             Assert.Contains(device.Screens, s => s.Contains("The value cannot be more than 100.") && s.Contains("toolbarButton Button \"Save\""));
             Assert.Contains(device.Screens, s => s.Contains("Number of loans outstanding is more than the number of members.")
                                                  && s.Contains("toolbarButton Button \"Accept and save\""));
