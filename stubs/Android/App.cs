@@ -100,6 +100,17 @@ namespace Android.App
             Fragments.Pause();
         }
 
+        /// <summary>The user leaves the app and comes back to it: the top activity pauses, saves its state and resumes.</summary>
+        public static void LeaveAndReturn()
+        {
+            var top = Top;
+            if (top?.IsResumed != true)
+                return;
+            top.Pause();
+            top.OnSaveInstanceState(new Bundle());
+            top.Resume();
+        }
+
         private static void ResumeTop()
         {
             var top = Top;

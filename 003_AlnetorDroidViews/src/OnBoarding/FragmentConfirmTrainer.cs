@@ -91,6 +91,12 @@ namespace Alnetor.Droid.Views.OnBoarding
 			get { return (LoginViewModel)ViewModel; }
 		}
 
+		public override void OnResume()
+		{
+			base.OnResume();
+			LoginViewModel.ShouldNavigate = true;
+		}
+
 		public override void OnPause()
 		{
 			base.OnPause();

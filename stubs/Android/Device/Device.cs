@@ -1,7 +1,7 @@
 // Stand-in for Android: the device. It does the host's part: registers the app's resources, starts
 // the app's launcher activity ([Activity(MainLauncher = true)]) as Android would, prints the screen
 // (the visible views of the top activity and the dialogs over it) and takes typed commands:
-//   tap ID [N] | type ID TEXT | check ID | item ID N | back | gps LAT LON | wait MS | network on|off | screen | quit
+//   tap ID [N] | type ID TEXT | check ID | item ID N | back | leave | gps LAT LON | wait MS | network on|off | screen | quit
 // ID is a view's id name (or its text, for views without one); N picks among views of that name. ID[N] does too.
 // A text of several words is given whole: tap Not now.
 using System;
@@ -137,6 +137,9 @@ namespace Android.Device
                         Activity.Top?.OnBackPressed();
                     else if (top.Cancelable)
                         top.Dismiss();
+                    break;
+                case "leave":
+                    Activity.LeaveAndReturn();
                     break;
                 case "gps":
                     LocationManager.Instance.ReportFix(double.Parse(Arg(1), System.Globalization.CultureInfo.InvariantCulture),

@@ -66,9 +66,12 @@ namespace Alnetor.Tests.Jobs
         public void J5_ProfilePickedAtLogin_UserWithoutProfileSeesTheMessageAndLogsOut()
         {
             using var device = new DeviceSession();
-            device.Run(device.Login("ben", search: "super"));
-            Assert.Contains("search_query_edit_text EditText \"super\"", device.Screens[^3]);
-            Assert.DoesNotContain("\"Ben Otieno\"", device.Screens[^3]);
+            // the user leaves the app on the profile's confirmation and comes back to it
+            var login = device.Login("ben", search: "super").ToList();
+            login.Insert(login.Count - 1, "leave");
+            device.Run(login.ToArray());
+            Assert.Contains("search_query_edit_text EditText \"super\"", device.Screens[^4]);
+            Assert.DoesNotContain("\"Ben Otieno\"", device.Screens[^4]);
             Assert.Contains("\"Ben Otieno (Supervisor)\"", device.Screens[^2]);
             Assert.Contains("== DashboardView", device.Last);
             Assert.Equal(103, SessionTrainer);
