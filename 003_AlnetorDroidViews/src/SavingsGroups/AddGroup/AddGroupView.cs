@@ -383,7 +383,7 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
 
             // Only the first grant result is checked, which matches the first entry of
             // PermissionsLocation (coarse location).
-            if (requestCode == AddGroupView.RequestLocationId && grantResults[0] != Android.Content.PM.Permission.Granted)
+            if (requestCode == AddGroupView.RequestLocationId && grantResults.Length > 0 && grantResults[0] != Android.Content.PM.Permission.Granted)
             {
                 var prefEditor = PreferenceManager.GetDefaultSharedPreferences(this).Edit();
                 prefEditor.PutString(PermissionGrantedv1, "denied");
