@@ -106,6 +106,12 @@ namespace Android.Support.V4.App
             Add(fragment, containerViewId, tag, true);
             return this;
         }
+
+        public FragmentTransaction Remove(Fragment fragment)
+        {
+            Operations.Add(() => Host.Remove(fragment));
+            return this;
+        }
     }
 }
 

@@ -29,15 +29,14 @@ namespace Alnetor.Droid.Views.UiComponents
 
         public void Show()
         {
-            // A dialog already registered under the shared tag is reused and given the new
-            // arguments instead of adding a second one.
+            // A dialog already registered under the shared tag is removed and replaced by one
+            // with the new arguments instead of adding a second one.
             var existingFragment = _context.SupportFragmentManager.FindFragmentByTag(AutoDismissingAlertDialog.Tag);
             FragmentTransaction transaction = _context.SupportFragmentManager.BeginTransaction();
 
             if (existingFragment != null)
-                frag = (AutoDismissingAlertDialog)existingFragment;
-            else
-                frag = new AutoDismissingAlertDialog();
+                transaction.Remove(existingFragment);
+            frag = new AutoDismissingAlertDialog();
 
             var bundle = new Bundle();
             bundle.PutString("Title", _title);
@@ -63,7 +62,8 @@ namespace Alnetor.Droid.Views.UiComponents
             // been dismissed.
             if(frag != null)
             {
-                frag.Dismiss();
+                if (frag.IsAdded)
+                    frag.DismissAllowingStateLoss();
 
                 if (_action != null)
                     _action();
