@@ -115,11 +115,12 @@ namespace RENNOTIA.Mobile.DatabaseLib.Services.DatesAndTime
                 var updatedTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day,
                     dateTime.Hour, dateTime.Minute, dateTime.Second, DateTimeKind.Utc);
 
-                // At UTC+2, 10:00 UTC becomes 12:00 with Kind Local. UtcConvertionsDone is not
-                // reset here.
+                // At UTC+2, 10:00 UTC becomes 12:00 with Kind Local.
                 var newDateTimeLocal = TimeZoneInfo.ConvertTime(updatedTime, TimeZoneInfo.Local);
                 dateTimeAttribute.SetValue(model, newDateTimeLocal);
             }
+
+            model.UtcConvertionsDone = false;
         }
         #endregion
     }
