@@ -37,8 +37,7 @@ namespace RENNOTIA.Mobile.HttpLib
                 AllowAutoRedirect = false,
                 UseProxy = true,
                 Proxy = WebRequest.DefaultWebProxy,
-                // The handler refuses null, so no cookies means a fresh, empty container.
-                CookieContainer = cookieContainer ?? new CookieContainer()
+                CookieContainer = cookieContainer
             };
 
             // The timeout is in milliseconds; 30000 gives a 30 second limit.
@@ -85,14 +84,13 @@ namespace RENNOTIA.Mobile.HttpLib
         }
 
         /// <summary>
-        /// Returns null when there are no cookies, which leaves the handler with its own default
-        /// container.
+        /// Returns an empty container when there are no cookies.
         /// </summary>
         private CookieContainer AddCookies(CallArguments args)
         {
             if (args.Cookies.Count == 0)
             {
-                return null;
+                return new CookieContainer();
             }
 
             var cookieContainer = new CookieContainer();
