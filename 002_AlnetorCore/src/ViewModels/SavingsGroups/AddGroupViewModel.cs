@@ -1259,19 +1259,19 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                     position.Latitude = Double.Parse(latCombined, CultureInfo.InvariantCulture);
                 }
 
-                var longLat = GroupLongitude.Value.Replace("-", "");
-                if (string.IsNullOrEmpty(longLat) && string.IsNullOrEmpty(GroupLongitudeFraction.Value))
+                var backendLong = GroupLongitude.Value.Replace("-", "");
+                if (string.IsNullOrEmpty(backendLong) && string.IsNullOrEmpty(GroupLongitudeFraction.Value))
                 {
                     return null;
                 }
 
                 if (string.IsNullOrEmpty(GroupLongitudeFraction.Value))
                 {
-                    position.Longitude = Double.Parse(longLat);
+                    position.Longitude = Double.Parse(backendLong);
                 }
                 else
                 {
-                    var longCombined = $"{longLat}.{GroupLongitudeFraction.Value}";
+                    var longCombined = $"{backendLong}.{GroupLongitudeFraction.Value}";
                     position.Longitude = Double.Parse(longCombined, CultureInfo.InvariantCulture);
                 }
 

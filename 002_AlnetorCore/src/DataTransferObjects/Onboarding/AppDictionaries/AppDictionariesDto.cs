@@ -85,10 +85,7 @@ namespace Alnetor.Core.DataTransferObjects.Onboarding.AppDictionaries
         [JsonProperty("trainerTypes")]
         public List<TrainerType> TrainerTypes { get; set; }
 
-        /// <summary>
-        /// Bound to the JSON key "translations", even though the property is named Statement.
-        /// </summary>
         [JsonProperty("translations")]
-        public List<Translation> Statement { get; set; }
+        public List<Translation> Translations { get; set; }
     }
 }

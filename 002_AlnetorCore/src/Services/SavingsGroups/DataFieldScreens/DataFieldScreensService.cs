@@ -157,7 +157,7 @@ namespace Alnetor.Core.Services.SavingsGroups.DataFieldScreens
         {
         }
 
-        #region YOne
+        #region Standard screen fields
 
         public async Task<Dictionary<string, List<IScreenField>>>  GetStandardScreenFieldsAsync(ScreenType screenFieldsType)
         {
@@ -165,7 +165,7 @@ namespace Alnetor.Core.Services.SavingsGroups.DataFieldScreens
             return await new StandardScreensDefiner(screenFieldsType).GetFieldsAsync();
         }
         #endregion
-        #region YTwo
+        #region Private network screen fields
         public async Task<Dictionary<string, List<IScreenField>>> GetPrivateNetworkScreenFieldsAsync()
         {
             try

@@ -50,7 +50,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
                         Create("TrainerJobTitle", downloadDto.TrainerTypes),
                         Create("SystemStatus", downloadDto.SystemStatuses),
                         Create("TrainerType", downloadDto.TrainerTypes),
-                        Create("Translation", downloadDto.Statement),
+                        Create("Translation", downloadDto.Translations),
                     };
             }
             catch (Exception e)

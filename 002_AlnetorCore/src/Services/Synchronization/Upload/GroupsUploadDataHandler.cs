@@ -80,15 +80,15 @@ namespace Alnetor.Core.Services.Synchronization.Upload
         {
             try
             {
-                var daysCycles = await Ioc.Resolve<IDatabaseService>()
+                var groupCycles = await Ioc.Resolve<IDatabaseService>()
                         .GetManyAsync<Cycle>(CriteriaBuilder.New()
                             .Add(nameof(Cycle.GroupId), uploadResult.OldId), 
                             DatabaseQueryFlags.NotDeleted | DatabaseQueryFlags.Deleted);
                 
-                foreach (var celicle in daysCycles)
+                foreach (var cycle in groupCycles)
                 {
-                    celicle.GroupId = uploadResult.NewId;
-                    await Ioc.Resolve<IDatabaseService>().SaveAsync(celicle);
+                    cycle.GroupId = uploadResult.NewId;
+                    await Ioc.Resolve<IDatabaseService>().SaveAsync(cycle);
                 }
             }
             catch (Exception e)

@@ -139,7 +139,7 @@ namespace Alnetor.Core.Services.Syncing.DownSync
 		{
 			var diagnosticsSessionId = System.Guid.NewGuid();
 
-			var removeVehicle = new List<int>();
+			var receivedIds = new List<int>();
 
 			try
 			{
@@ -210,7 +210,7 @@ namespace Alnetor.Core.Services.Syncing.DownSync
 					{
 
 						//ids that was sent to the server as part of the request
-						removeVehicle.AddRange(downSyncProvider.GetReceivedIds(dtoObject).ToArray());
+						receivedIds.AddRange(downSyncProvider.GetReceivedIds(dtoObject).ToArray());
 
 						var commonDtoObject = dtoObject as DtoBase;
 
@@ -241,7 +241,7 @@ namespace Alnetor.Core.Services.Syncing.DownSync
 
 
 				diagnosticsSessionId = default(Guid);
-				removeVehicle = null;
+				receivedIds = null;
 			}
 			catch (Exception e)
 			{

@@ -84,11 +84,11 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents.ArbitraryScreens
 			    _selectedOptionId = value;
 					if (OptionList?.Count > 0)
 					{
-					    var foo = OptionList?.Where(option => option.Key == _selectedOptionId);
+					    var matchingOptions = OptionList?.Where(option => option.Key == _selectedOptionId);
 
 
 					        // Keys are unique in a dictionary, so this assigns at most once.
-					        foreach (var item in foo)
+					        foreach (var item in matchingOptions)
 					        {
 					            Value.Value = item.Value;
 					        }
@@ -143,9 +143,9 @@ namespace Alnetor.Core.ViewModels.DatasetManipulation.Contents.ArbitraryScreens
 				{
                     if (_optionList?.Count > 0)
                     {
-                        var foo = _optionList?.Where(option => option.Key == _selectedOptionId);
+                        var matchingOptions = _optionList?.Where(option => option.Key == _selectedOptionId);
 
-                        foreach (var item in foo)
+                        foreach (var item in matchingOptions)
                         {
                             Value.Value = item.Value;
                         }
