@@ -62,7 +62,7 @@ namespace Alnetor.Core
             // Only the first character of the current culture's separator is used; text with no
             // separator, or with more than one, counts as 0 places.
             char decimalSeparater = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator.ToCharArray()[0];
-            var strArray = ((object)inputValue).ToString().Split(decimalSeparater);
+            var strArray = inputValue.Split(decimalSeparater);
             if (strArray.Count() != 2)
             {
                 return 0;

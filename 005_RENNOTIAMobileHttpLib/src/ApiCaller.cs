@@ -146,7 +146,7 @@ namespace RENNOTIA.Mobile.HttpLib
                 // cookies and headers are built each time. The status code is 0 when no reply was
                 // received.
                 ApiErrorHandler.ExceptionOccured<ServerResponse<TR>>(
-                    this, ex, (uint)(responseMessage != null ? (uint)responseMessage.StatusCode : 0), args.FilteredErrors,
+                    this, ex, responseMessage != null ? (uint)responseMessage.StatusCode : 0, args.FilteredErrors,
                     async x =>
                     {
                         return await CallApi<TR>(args);

@@ -143,9 +143,8 @@ namespace Alnetor.Core.ViewModels
             {
 
   
-                foreach(var vm in dynamicList)
+                foreach(var validableModel in dynamicList)
                 {
-                    var validableModel = vm;
                     // Collection models without a ModelName are never included.
                     if(validableModel.ModelName != null)
                     {

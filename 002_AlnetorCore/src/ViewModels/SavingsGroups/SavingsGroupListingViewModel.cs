@@ -409,7 +409,7 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
 
         private void ShowAlert(string title, string text, string[] buttons, Action<int> buttonClickedCallback)
         {
-            (CoreDialogs as CoreDialogs)?.Alert(title, text, buttons, buttonClickedCallback, (long)5000);
+            (CoreDialogs as CoreDialogs)?.Alert(title, text, buttons, buttonClickedCallback, 5000);
         }
 
         public List<SavingsGroup> SavingsGroups

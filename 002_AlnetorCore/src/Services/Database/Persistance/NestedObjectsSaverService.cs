@@ -181,8 +181,7 @@ namespace Alnetor.Core.Services.Database.Persistance
                     // positive.
                     if (model.IdOnServer == NewId)
                     {
-                        var idModel = model;
-                        idModel.IdOnServer = await DatabaseService.GetNextNegativeNumber(model.TableName, "IdOnServer");
+                        model.IdOnServer = await DatabaseService.GetNextNegativeNumber(model.TableName, "IdOnServer");
 
                         var definedField = model as StandardDefinedField;
                         // Fields with ScreenType 3 and no GroupDataDataFieldId above zero also get
@@ -255,7 +254,7 @@ namespace Alnetor.Core.Services.Database.Persistance
                         // service instance across calls.
                         if (model.GetType() == typeof(CycleGroupData))
                         {
-                            holdCycleGroupData = (CycleGroupData)model;
+                            holdCycleGroupData = model;
                         }
 
                         newVersions.Add(model);

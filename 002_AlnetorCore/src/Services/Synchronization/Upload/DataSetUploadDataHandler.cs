@@ -72,15 +72,12 @@ namespace Alnetor.Core.Services.Synchronization.Upload
 
                     cyclesInError.Add(cycle);
                 }
-                var candidate = dataSet;
-                candidate.SdfData = await DataSetService.GetSdfsForUpload(dataSet.IdOnServer);
+                dataSet.SdfData = await DataSetService.GetSdfsForUpload(dataSet.IdOnServer);
                 // Runs after the SDF values are loaded and before the dataset is attached, so the
                 // uploaded payload carries the transcribed values.
                 await new SdfMultiSelectTranscriber().Transcribe(dataSet.SdfData);
-                candidate = dataSet;
-                candidate.UdfData = await DataSetService.GetUdfsForUpload(dataSet.IdOnServer);
-                candidate = dataSet;
-                candidate.NdfData = await DataSetService.GetNdfsForUpload(dataSet.IdOnServer);
+                dataSet.UdfData = await DataSetService.GetUdfsForUpload(dataSet.IdOnServer);
+                dataSet.NdfData = await DataSetService.GetNdfsForUpload(dataSet.IdOnServer);
 
                 if (cycle.GroupData == null)
                 {
