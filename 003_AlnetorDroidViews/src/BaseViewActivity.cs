@@ -83,7 +83,7 @@ namespace Alnetor.Droid.Views
             }
         }
 
-        private MisListPopupDialog _signUpDialog;
+        private MisListPopupDialog _misListDialog;
         public const string SessionBundleKey = "SessionBundleKey";
 
         public string DialogMessage { private get; set; }
@@ -128,14 +128,14 @@ namespace Alnetor.Droid.Views
                     var ft = SupportFragmentManager.BeginTransaction();
                     // Each call to show creates a new dialog; only the latest one is kept for
                     // dismissal.
-                    _signUpDialog = new MisListPopupDialog();
+                    _misListDialog = new MisListPopupDialog();
 
-                    _signUpDialog.Show(ft, "dialog fragments");
+                    _misListDialog.Show(ft, "dialog fragments");
                 }
                 else
                 {
-                    if (_signUpDialog == null) return;
-                    _signUpDialog.Dismiss();
+                    if (_misListDialog == null) return;
+                    _misListDialog.Dismiss();
                 }
             }
         }

@@ -305,13 +305,13 @@ namespace Alnetor.Droid.Views.DatasetManipulation
         /// Splits a comma-separated list of option ids, e.g. "3,x,7" gives [3, 7]; an empty string
         /// gives an empty list.
         /// </summary>
-        private List<int> GetSelectedOptions(string jsonString)
+        private List<int> GetSelectedOptions(string commaSeparatedIds)
         {
             var selectedOptions = new List<int>();
 
             try
             {
-                var splitList = jsonString.Split(',');
+                var splitList = commaSeparatedIds.Split(',');
 
                 foreach (var selectedOption in splitList)
                 {
@@ -533,8 +533,8 @@ namespace Alnetor.Droid.Views.DatasetManipulation
                 currentFragment.ClearAllErrors();
                 // Reached only with a non-empty dictionary, since SaveButtonOnClick returns
                 // earlier when it is empty.
-                var firstKey = errorsAndWarnings.First();
-                var tabIndex = GetTabIndex(firstKey.Key);
+                var firstScreenErrors = errorsAndWarnings.First();
+                var tabIndex = GetTabIndex(firstScreenErrors.Key);
 
                 // A screen outside the three visible tabs needs the tab strip moved first.
                 if (tabIndex >= 0)
@@ -543,7 +543,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
                 }
                 else
                 {
-                    JumpToScreen(firstKey.Key);
+                    JumpToScreen(firstScreenErrors.Key);
                 }
             }
 

@@ -39,7 +39,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
 
         public const string CurrentScreenTypeBundleKey = "CurrentScreenTypeBundleKey";
 
-        public const string ClickedMultipleChoiceFieldIndexBundleKey = "ClickedMultipleChoiceFieldIndexBundleKey";
+        public const string ClickedSingleChoiceFieldIndexBundleKey = "ClickedMultipleChoiceFieldIndexBundleKey";
 
         private const string ClickedDateFieldIndexBundleKey = "ClickedDateFieldIndexBundleKey";
 
@@ -111,7 +111,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
                 // These restore which field opened the single-choice or date dialog. A dialog
                 // result that arrives after the fragment is recreated then updates the right
                 // field. The single-choice index is stored under the multiple-choice key name.
-                _clickedSingleChoiceFieldIndex = savedState.GetInt(ClickedMultipleChoiceFieldIndexBundleKey);
+                _clickedSingleChoiceFieldIndex = savedState.GetInt(ClickedSingleChoiceFieldIndexBundleKey);
                 _clickedDateFieldIndex = savedState.GetInt(ClickedDateFieldIndexBundleKey);
             }
 
@@ -460,7 +460,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
 
             var fieldIndex = (int)checkedTextView.Tag;
 
-            var optionText = ((TextView)checkedTextView).Text;
+            var optionText = checkedTextView.Text;
 
             var optionList = DatasetViewModel.DfScreensContent[_screenIndex].UiComponents[fieldIndex].OptionList;
 
@@ -622,7 +622,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
             var clickedRadioButton = (RadioButton) sender;
 
             // The option is matched by button text, and the first match wins.
-            var textValue = ((TextView) clickedRadioButton).Text;
+            var textValue = clickedRadioButton.Text;
             var fieldIndex = (int) clickedRadioButton.Tag;
             foreach (var kvPair in _dataFieldsContent.UiComponents[fieldIndex].OptionList)
             {
@@ -760,7 +760,7 @@ namespace Alnetor.Droid.Views.DatasetManipulation
 
             // The indices are saved so a dialog result delivered after recreation can still find
             // its field.
-            outState.PutInt(ClickedMultipleChoiceFieldIndexBundleKey, _clickedSingleChoiceFieldIndex);
+            outState.PutInt(ClickedSingleChoiceFieldIndexBundleKey, _clickedSingleChoiceFieldIndex);
             outState.PutInt(ClickedDateFieldIndexBundleKey, _clickedDateFieldIndex);
         }
     }

@@ -33,7 +33,7 @@ namespace Alnetor.Droid.Views.OnBoarding
   
 			var trainerText = view.FindViewById<TextView>(Resource.Id.tvSelectedTrainerName);
             trainerText.Text = trainerName;
-			trainerText.Click += TextView2OnClick;
+			trainerText.Click += TrainerNameOnClick;
 
 			var _btnConfirm = view.FindViewById<Button>(Resource.Id.btnConfirm);
 			_btnConfirm.Text = AppResources.Confirm;
@@ -46,7 +46,7 @@ namespace Alnetor.Droid.Views.OnBoarding
         }
 
   
-		private void TextView2OnClick(object sender, System.EventArgs eventArgs)
+		private void TrainerNameOnClick(object sender, System.EventArgs eventArgs)
         {
             // Dismissed before opening the selection dialog so the two dialogs are not stacked.
             Dismiss();

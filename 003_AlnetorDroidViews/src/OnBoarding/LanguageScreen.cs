@@ -26,7 +26,6 @@ namespace Alnetor.Droid.Views.OnBoarding
 
 			var layoutMessage = FindViewById<TextView>(Resource.Id.langMessage);
 			layoutMessage.Text = AppResources.SelectedLanguageIs;
-			var txtView1 = FindViewById<TextView>(Resource.Id.txtViewLang); 
 
 			SetSupportActionBar(toolBar);
 			SupportActionBar.Title = AppResources.Language; 
@@ -95,8 +94,8 @@ namespace Alnetor.Droid.Views.OnBoarding
         public override bool OnOptionsItemSelected(IMenuItem item)
 		{
 
-			// 16908332 is the toolbar's home button, handled as a back press.
-			if (item.ItemId == 16908332)
+			// The toolbar's home button is handled as a back press.
+			if (item.ItemId == Android.Resource.Id.Home)
 			{
 				OnBackPressed();
 				return true;

@@ -25,12 +25,12 @@ namespace Alnetor.Droid.Views.OnBoarding
 			SupportActionBar.SetDisplayHomeAsUpEnabled(true);
 			SupportActionBar.SetHomeAsUpIndicator(Resource.Mipmap.left_arrow);
 
-            WebView textView = FindViewById<WebView>(Resource.Id.tvPrivacy);
+            WebView webView = FindViewById<WebView>(Resource.Id.tvPrivacy);
             var data = GetString(Resource.String.privacy);
             // Loaded from the app's string resource with no base URL, so relative links do not
             // resolve.
-            textView.LoadDataWithBaseURL(null, data, "text/html", "utf-8", null);
-            textView.Settings.JavaScriptEnabled = true;
+            webView.LoadDataWithBaseURL(null, data, "text/html", "utf-8", null);
+            webView.Settings.JavaScriptEnabled = true;
              
 		}
 
@@ -38,7 +38,7 @@ namespace Alnetor.Droid.Views.OnBoarding
 		{
 
 			// The toolbar home button acts as back.
-			if (item.ItemId == 16908332)
+			if (item.ItemId == Android.Resource.Id.Home)
 			{
 				OnBackPressed();
 				return true;

@@ -29,9 +29,9 @@ namespace Alnetor.Droid.Views.OnBoarding
             emptyTextView.Text = AppResources.NoSearchResultsFound;
             listView.EmptyView = emptyTextView;
 
-            var autoCompleteTextView = view.FindViewById<EditText>(Resource.Id.search_query_edit_text);
-            autoCompleteTextView.Text = string.Empty;
-            autoCompleteTextView.Hint = AppResources.Search;
+            var searchEditText = view.FindViewById<EditText>(Resource.Id.search_query_edit_text);
+            searchEditText.Text = string.Empty;
+            searchEditText.Hint = AppResources.Search;
 
             listView.ItemClick += TrainerSelected;
 

@@ -26,7 +26,7 @@ namespace Alnetor.Droid.Views.OnBoarding
     public class TrainerSelectionPopUp : MvxFragment
     {
         private ListView _listView;
-        private EditText _autoCompleteTextView;
+        private EditText _searchEditText;
         private TextView _titlebarTextView;
         private TextView _emptytTextView;
         private bool _textChanged;
@@ -43,7 +43,7 @@ namespace Alnetor.Droid.Views.OnBoarding
                 _textChanged = value;
                 // Only safe once OnCreateView has assigned the field; the binding is applied after
                 // that assignment.
-                _autoCompleteTextView.RequestFocus();
+                _searchEditText.RequestFocus();
             }
         }
         private LoginViewModel LoginViewModel
@@ -56,8 +56,8 @@ namespace Alnetor.Droid.Views.OnBoarding
 
             var view = this.BindingInflate(Resource.Layout.trainer_selection_pop_up, container, false);
             _listView = view.FindViewById<ListView>(Resource.Id.search_result_listview);
-            _autoCompleteTextView = view.FindViewById<EditText>(Resource.Id.search_query_edit_text);
-            _autoCompleteTextView.Hint = AppResources.Search;
+            _searchEditText = view.FindViewById<EditText>(Resource.Id.search_query_edit_text);
+            _searchEditText.Hint = AppResources.Search;
 
             var set = this.CreateBindingSet<TrainerSelectionPopUp, LoginViewModel>();
             set.Bind(this).For(v => v.TextChanged).To(vm => vm.TextChanged);
@@ -78,12 +78,12 @@ namespace Alnetor.Droid.Views.OnBoarding
         /// <summary>
         /// Moves the cursor to the end and then to the start after refocusing.
         /// </summary>
-        private void AutoCompleteTextViewOnTextChanged(object sender, TextChangedEventArgs textChangedEventArgs)
+        private void SearchEditTextOnTextChanged(object sender, TextChangedEventArgs textChangedEventArgs)
         {
-            int lenth = _autoCompleteTextView.Text.Length;
-            _autoCompleteTextView.SetSelection(lenth, lenth);
-            _autoCompleteTextView.RequestFocus();
-            _autoCompleteTextView.SetSelection(0);
+            int lenth = _searchEditText.Text.Length;
+            _searchEditText.SetSelection(lenth, lenth);
+            _searchEditText.RequestFocus();
+            _searchEditText.SetSelection(0);
         }
 
         private void ListViewOnItemClick(object sender, AdapterView.ItemClickEventArgs itemClickEventArgs)

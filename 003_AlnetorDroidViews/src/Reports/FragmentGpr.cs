@@ -16,7 +16,7 @@ namespace Alnetor.Droid.Views.Reports
 	{
         private LayoutInflater _inflater;
         private ViewGroup _container;
-        private TableLayout fragmentHolder;
+        private TableLayout reportTable;
         private TextView tvNoDataset;
 
         public override Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle bundle)
@@ -25,7 +25,7 @@ namespace Alnetor.Droid.Views.Reports
 
             var view = this.BindingInflate(Resource.Layout.gpr_fragment, container, false);
             tvNoDataset = view.FindViewById<TextView>(Resource.Id.tvNoDataset);
-            fragmentHolder = view.FindViewById<TableLayout>(Resource.Id.main_content);
+            reportTable = view.FindViewById<TableLayout>(Resource.Id.main_content);
             _inflater = inflater;
             _container = container;
 
@@ -107,7 +107,7 @@ namespace Alnetor.Droid.Views.Reports
 						}
 						// Rows are appended, never cleared, so a second assignment of ReportRows
 						// adds another full set below the first.
-						fragmentHolder.AddView(reportRowView);
+						reportTable.AddView(reportRowView);
 					}
                     // Exactly two rows is treated as the no-data case and shows the GprNoDataset
                     // message.

@@ -34,20 +34,20 @@ namespace Alnetor.Droid.Views.SavingsGroups
                 ViewModel.Start();
             }
 
-            var ignored = this.BindingInflate(Resource.Layout.fragment_groups, container, false);
+            var view = this.BindingInflate(Resource.Layout.fragment_groups, container, false);
 
-            _savingsGroupsList = ignored.FindViewById<ListView>(Resource.Id.list);
-            _emptySavingsGroupList = ignored.FindViewById<TextView>(Resource.Id.empty_group_list);
+            _savingsGroupsList = view.FindViewById<ListView>(Resource.Id.list);
+            _emptySavingsGroupList = view.FindViewById<TextView>(Resource.Id.empty_group_list);
             _emptySavingsGroupList.Text = AppResources.NoGroupsToDisplay;
             _savingsGroupsList.ItemClick += SavingsGroupsListOnItemClick;
             _savingsGroupsList.EmptyView = _emptySavingsGroupList;
 
-            ignored.FindViewById<TextView>(Resource.Id.group_listing_col_number).Text = AppResources.GroupListingColNumber;
-            ignored.FindViewById<TextView>(Resource.Id.group_listing_col_name_label).Text = AppResources.GroupListingColName;
+            view.FindViewById<TextView>(Resource.Id.group_listing_col_number).Text = AppResources.GroupListingColNumber;
+            view.FindViewById<TextView>(Resource.Id.group_listing_col_name_label).Text = AppResources.GroupListingColName;
             // Only the first four characters of the sync status header are shown, so this throws
             // if the resource text is shorter than four characters.
-            ignored.FindViewById<TextView>(Resource.Id.group_listing_col_syncstatus).Text = AppResources.GroupListingColSyncStatus.Substring(0,4);
-            ignored.FindViewById<EditText>(Resource.Id.search_group_input_field).Hint = AppResources.Search;
+            view.FindViewById<TextView>(Resource.Id.group_listing_col_syncstatus).Text = AppResources.GroupListingColSyncStatus.Substring(0,4);
+            view.FindViewById<EditText>(Resource.Id.search_group_input_field).Hint = AppResources.Search;
 
             SetActionBarTitle(AppResources.AvailableGroups);
 
@@ -55,7 +55,7 @@ namespace Alnetor.Droid.Views.SavingsGroups
             // the pop-up flow leads back here.
             _savingsGroupsList.Clickable = true;
 
-            return ignored;
+            return view;
         }
 
 
@@ -86,7 +86,7 @@ namespace Alnetor.Droid.Views.SavingsGroups
             popup.ViewModel = ViewModel;
             // The popup targets this fragment with GroupOptionsRequestCode, so a result goes back
             // to this listing.
-            popup.SetTargetFragment(this, (int) GroupOptionsRequestCode);
+            popup.SetTargetFragment(this, GroupOptionsRequestCode);
             // This tag must equal SavingsGroupListingView.ActionsPopupDialogTag so the activity
             // can find the open pop-up and rebind its view model after recreation.
             popup.Show(Activity.SupportFragmentManager, "ActionsPopupDialogTag");

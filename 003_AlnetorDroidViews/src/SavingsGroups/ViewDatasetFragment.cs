@@ -31,21 +31,21 @@ namespace Alnetor.Droid.Views.SavingsGroups
         {
             base.OnCreateView(inflater, container, inState);
 
-            var ignored = this.BindingInflate(Resource.Layout.dataset_listing, container, false);
+            var view = this.BindingInflate(Resource.Layout.dataset_listing, container, false);
 
-            _datasetListView = ignored.FindViewById<ListView>(Resource.Id.dataset_listview);
+            _datasetListView = view.FindViewById<ListView>(Resource.Id.dataset_listview);
 
             _datasetListView.ItemClick += DatasetListViewOnItemClick;
 
-            _group_name = ignored.FindViewById<TextView>(Resource.Id.group_listing_col_name_label);
+            _group_name = view.FindViewById<TextView>(Resource.Id.group_listing_col_name_label);
 
-            ignored.FindViewById<TextView>(Resource.Id.empty_dataset_listview).Text = AppResources.ViewDatasetsNoDataset;
+            view.FindViewById<TextView>(Resource.Id.empty_dataset_listview).Text = AppResources.ViewDatasetsNoDataset;
 
-            ignored.FindViewById<TextView>(Resource.Id.group_listing_col_number).Text = AppResources.DatasetListingColId;
+            view.FindViewById<TextView>(Resource.Id.group_listing_col_number).Text = AppResources.DatasetListingColId;
 
-            ignored.FindViewById<TextView>(Resource.Id.date).Text = AppResources.DatasetListingColDate;
+            view.FindViewById<TextView>(Resource.Id.date).Text = AppResources.DatasetListingColDate;
 
-            ignored.FindViewById<TextView>(Resource.Id.group_listing_col_syncstatus).Text = AppResources.DatasetListingColSyncStatus;
+            view.FindViewById<TextView>(Resource.Id.group_listing_col_syncstatus).Text = AppResources.DatasetListingColSyncStatus;
  
             if (inState != null)
             {
@@ -54,13 +54,13 @@ namespace Alnetor.Droid.Views.SavingsGroups
                 _group_name.Text = title;
             }
 
-            _addDatasetButton = ignored.FindViewById<Button>(Resource.Id.add_dataset_button);
+            _addDatasetButton = view.FindViewById<Button>(Resource.Id.add_dataset_button);
             _addDatasetButton.Text = AppResources.AddDataset;
             _addDatasetButton.SetOnClickListener(this);
 
             SetActionBarTitle(AppResources.ActionViewdataset);
 
-            return ignored;
+            return view;
         }
 
         private void DatasetListViewOnItemClick(object sender, AdapterView.ItemClickEventArgs e)

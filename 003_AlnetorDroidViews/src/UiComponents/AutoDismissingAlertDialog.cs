@@ -89,7 +89,7 @@ namespace Alnetor.Droid.Views.UiComponents
         public override void OnResume()
         {
 			int height = Resources.GetDimensionPixelSize(Resource.Dimension.fragment_alert_dialog_height);
-            int width = -1;
+            int width = ViewGroup.LayoutParams.MatchParent;
             // Full width, with the height taken from a dimension resource.
             Dialog.Window.SetLayout(width, height);
             base.OnResume();

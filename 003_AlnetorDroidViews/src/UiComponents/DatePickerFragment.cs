@@ -26,7 +26,7 @@ namespace Alnetor.Droid.Views.UiComponents
         private int month;
         private int year;
         private DatePicker datePicker;
-        private IDatePickerListener IDatePicker;
+        private IDatePickerListener _listener;
 
         #endregion
 
@@ -82,14 +82,14 @@ namespace Alnetor.Droid.Views.UiComponents
         {
             this.Dismiss();
 
-            if (IDatePicker == null)
+            if (_listener == null)
             {
                 // The host activity takes priority as the listener; the target fragment is only
                 // used when the activity does not implement the interface.
-                this.IDatePicker = (IDatePickerListener)TargetFragment;
+                this._listener = (IDatePickerListener)TargetFragment;
             }
 
-            IDatePicker.CancelButton();
+            _listener.CancelButton();
         }
 
         /// <summary>
@@ -108,12 +108,12 @@ namespace Alnetor.Droid.Views.UiComponents
             // Dismisses before notifying the listener, so the listener may open another dialog.
             this.Dismiss();
 
-            if (IDatePicker == null)
+            if (_listener == null)
             {
-                this.IDatePicker = (IDatePickerListener)TargetFragment;
+                this._listener = (IDatePickerListener)TargetFragment;
             }
 
-            IDatePicker.GetDate(date);
+            _listener.GetDate(date);
         }
 
         #endregion
@@ -123,7 +123,7 @@ namespace Alnetor.Droid.Views.UiComponents
         public override void OnAttach(Context context)
         {
             base.OnAttach(context);
-            this.IDatePicker = context as IDatePickerListener;
+            this._listener = context as IDatePickerListener;
         }
 
         public interface IDatePickerListener
@@ -134,11 +134,10 @@ namespace Alnetor.Droid.Views.UiComponents
 
         public override void OnResume()
         {
-            int width = Resources.GetDimensionPixelSize(Resource.Dimension.date_picker_width);
-            int height = -1;
-            // SetLayout takes width first, so -1 (MATCH_PARENT) is passed as the width and the
-            // dimension value as the height.
-            Dialog.Window.SetLayout(height, width);
+            int height = Resources.GetDimensionPixelSize(Resource.Dimension.date_picker_width);
+            int width = ViewGroup.LayoutParams.MatchParent;
+            // The picker spans the full width; the dimension gives its height.
+            Dialog.Window.SetLayout(width, height);
             base.OnResume();
         }
 

@@ -231,8 +231,8 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
         public void ActionShowGpsProgressDialog()
         {
             // The tag lookup keeps a second progress dialog from opening while one is on screen.
-            var fragmentTransaction = SupportFragmentManager.FindFragmentByTag("CustomProgressDialogTAG");
-            if (fragmentTransaction == null)
+            var existingDialog = SupportFragmentManager.FindFragmentByTag("CustomProgressDialogTAG");
+            if (existingDialog == null)
             {
                 _gpsProgressDialog = new CustomProgressDialog();
                 var arguments = new Bundle();
@@ -404,7 +404,7 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
             // API 22 and below grant location permission at install time, so only the GPS enabled
             // state is checked. The else branch covers API 23 and up, where runtime permission is
             // needed.
-            if (((int)Android.OS.Build.VERSION.SdkInt) <= 22)
+            if (Android.OS.Build.VERSION.SdkInt <= Android.OS.BuildVersionCodes.LollipopMr1)
             {
                 if (locationManager.IsProviderEnabled(locationProvider))
                 {
@@ -422,7 +422,7 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
                     }
                 }
             }
-            else if (((int)Android.OS.Build.VERSION.SdkInt) > 21)
+            else if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.Lollipop)
             {
                 if (!string.IsNullOrEmpty(PreferenceManager.GetDefaultSharedPreferences(this).GetString(PermissionGrantedv1, null)))
                 {

@@ -571,10 +571,10 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
         /// </summary>
         public void HandleLocationFromParentActivity(Location location)
         {
-            var roundoffLat = Math.Round(location.Latitude, 5);
-            var roundOffLog = Math.Round(location.Longitude, 5);
-            _latitudeFromLocation.Text = roundoffLat.ToString();
-            _longitudeFromLocation.Text = roundOffLog.ToString();
+            var roundedLatitude = Math.Round(location.Latitude, 5);
+            var roundedLongitude = Math.Round(location.Longitude, 5);
+            _latitudeFromLocation.Text = roundedLatitude.ToString();
+            _longitudeFromLocation.Text = roundedLongitude.ToString();
         }
     }
 }

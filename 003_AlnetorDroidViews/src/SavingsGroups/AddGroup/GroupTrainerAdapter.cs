@@ -47,12 +47,12 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
                 return null;
 
 
-            var _TextViewHolder = view.FindViewById<TextView>(Resource.Id.tvtrainername);
-            _TextViewHolder.Tag = _TextViewHolder.Text;
+            var trainerNameView = view.FindViewById<TextView>(Resource.Id.tvtrainername);
+            trainerNameView.Tag = trainerNameView.Text;
 
             // A single listener (this adapter) serves every row; the tapped view itself identifies
             // the trainer.
-            _TextViewHolder.SetOnClickListener(this);
+            trainerNameView.SetOnClickListener(this);
 
             return view;
         }

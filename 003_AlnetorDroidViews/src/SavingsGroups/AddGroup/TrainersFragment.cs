@@ -26,12 +26,12 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
 
             var view = this.BindingInflate(Resource.Layout.dialog_trainers_view, container, false);
             _lvTrainersList = view.FindViewById<MvxListView>(Resource.Id.lvTrainer);
-            var addingMemberActivity = Activity as AddGroupView;
+            var addGroupView = Activity as AddGroupView;
             // Only an AddGroupView host supplies the view model; under any other activity the list
             // binds to whatever ViewModel already holds.
-            if (addingMemberActivity != null && addingMemberActivity.ViewModel != null)
+            if (addGroupView != null && addGroupView.ViewModel != null)
             {
-                ViewModel = (AddGroupViewModel)addingMemberActivity.ViewModel;
+                ViewModel = addGroupView.ViewModel;
             }
             var adapter = new GroupTrainerAdapter(this.Activity, (IMvxAndroidBindingContext)BindingContext);
             _lvTrainersList.Adapter = adapter;

@@ -63,6 +63,6 @@ namespace Alnetor.Droid.Services.Connectivity
         /// <summary>
         /// Runtime permissions came with Android 6.0 (SDK 23).
         /// </summary>
-        public bool SupportsOnDemandPermissions => CheckSystemVersion(23, 0);
+        public bool SupportsOnDemandPermissions => CheckSystemVersion((int)BuildVersionCodes.M, 0);
     }
 }
