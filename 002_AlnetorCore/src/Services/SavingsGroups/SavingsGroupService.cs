@@ -180,7 +180,7 @@ namespace Alnetor.Core.Services.SavingsGroups
                                     // The lookup includes deleted rows, so a field that was
                                     // deleted locally still hands its IdOnServer to the incoming
                                     // row before that row is committed.
-                                    var result = await cgdService.GetDFFieldByGroupDataIdAndFieldIdAsync(udfRow.GroupDataId, udfRow.FieldId, 4, DatabaseQueryFlags.NotDeleted | DatabaseQueryFlags.Deleted);
+                                    var result = await cgdService.GetDFFieldByGroupDataIdAndFieldIdAsync(udfRow.GroupDataId, udfRow.FieldId, (int)ScreenType.Udf, DatabaseQueryFlags.NotDeleted | DatabaseQueryFlags.Deleted);
                                     if (result != null)
                                         udfRow.IdOnServer = result.IdOnServer;
                                     await CommitDownLoadRecord(udfRow);
@@ -188,7 +188,7 @@ namespace Alnetor.Core.Services.SavingsGroups
                             if (row.SdfData != null)
                                 foreach (var sdfRow in row.SdfData)
                                 {
-                                    var result = await cgdService.GetDFFieldByGroupDataIdAndFieldIdAsync(sdfRow.GroupDataId, sdfRow.FieldId, 3, DatabaseQueryFlags.NotDeleted | DatabaseQueryFlags.Deleted);
+                                    var result = await cgdService.GetDFFieldByGroupDataIdAndFieldIdAsync(sdfRow.GroupDataId, sdfRow.FieldId, (int)ScreenType.Sdf, DatabaseQueryFlags.NotDeleted | DatabaseQueryFlags.Deleted);
                                     if (result != null)
                                         sdfRow.IdOnServer = result.IdOnServer;
                                     await CommitDownLoadRecord(sdfRow);
@@ -236,7 +236,7 @@ namespace Alnetor.Core.Services.SavingsGroups
                 {
                     // SystemStatus 1 on a server record is treated as deleted locally. The same
                     // rule is applied to each dataset row and passed down to its field rows.
-                    if (entity.SystemStatus == 1)
+                    if (entity.SystemStatus == (int)SystemStatuses.Deleted)
                     {
                         entity.IsDeleted = true;
                     }
@@ -248,7 +248,7 @@ namespace Alnetor.Core.Services.SavingsGroups
                             {
                                 foreach (var row in cycle.GroupData)
                                 {
-                                    if (row.SystemStatus == 1)
+                                    if (row.SystemStatus == (int)SystemStatuses.Deleted)
                                     {
                                         row.IsDeleted = true;
                                     }
@@ -270,7 +270,7 @@ namespace Alnetor.Core.Services.SavingsGroups
                                                 SetIdOnServerForExistingStandardDefinedField(udfRow);
                                             }
 
-                                            if (row.SystemStatus == 1)
+                                            if (row.SystemStatus == (int)SystemStatuses.Deleted)
                                             {
                                                 udfRow.IsDeleted = row.IsDeleted;
                                             }
@@ -292,7 +292,7 @@ namespace Alnetor.Core.Services.SavingsGroups
                                             {
                                                 SetIdOnServerForExistingStandardDefinedField(sdfRow);
                                             }
-                                            if (row.SystemStatus == 1)
+                                            if (row.SystemStatus == (int)SystemStatuses.Deleted)
                                             {
                                                 sdfRow.IsDeleted = row.IsDeleted;
                                             }
@@ -313,7 +313,7 @@ namespace Alnetor.Core.Services.SavingsGroups
                                                 SetIdOnServerrForExistingNetworkDefinedFields(ndfRow);
                                             }
 
-                                            if (row.SystemStatus == 1)
+                                            if (row.SystemStatus == (int)SystemStatuses.Deleted)
                                             {
                                                 ndfRow.IsDeleted = row.IsDeleted;
                                             }

@@ -734,13 +734,13 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
                 var cycle = Cycles.Find(x => x.IdOnServer == SelectedDataset.CycleId);
 
                 // The whole owning cycle is also flagged as deleted, not only the dataset.
-                cycle.SystemStatus = 1;
+                cycle.SystemStatus = (int)SystemStatuses.Deleted;
                 cycle.IsDeleted = true;
 
                 var cycles = new List<Cycle>() { cycle };
 
                 var gd = SelectedDataset;
-                gd.SystemStatus = 1;
+                gd.SystemStatus = (int)SystemStatuses.Deleted;
                 gd.IsDeleted = true;
 
                 await service.SaveAsync(cycles, SavingsGroup, isServerRecord: false);

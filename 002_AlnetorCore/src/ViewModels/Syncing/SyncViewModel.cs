@@ -18,6 +18,7 @@ using Alnetor.Core.Services.Synchronization.Upload;
 using Alnetor.Core.Services.Syncing.UpSync;
 using IUploadService = Alnetor.Core.Services.Synchronization.Upload.IUploadService;
 using Alnetor.Core.UiTemplates;
+using Alnetor.Core.Enums;
 
 namespace Alnetor.Core.ViewModels.Syncing
 {
@@ -190,15 +191,15 @@ namespace Alnetor.Core.ViewModels.Syncing
         {
             // Flags 1 and 2 both proceed to sync. Flag 3 shows the server's message and does not
             // sync. Any other flag value neither syncs nor shows an alert.
-            if (actionResponse.content.flag == 1)
+            if (actionResponse.content.flag == (int)VersionActions.Allow)
             {
                 await Sync();
             }
-            else if (actionResponse.content.flag == 2)
+            else if (actionResponse.content.flag == (int)VersionActions.Warn)
             {
                 await Sync();
             }
-            else if (actionResponse.content.flag == 3)
+            else if (actionResponse.content.flag == (int)VersionActions.Block)
             {
                 HideProgressDialog();
                 ShowAlert(actionResponse.content.message, new[] { AppResources.Update }, (button) =>

@@ -21,6 +21,8 @@ using Alnetor.Core.Database.Models.ScreenDefinitions.PrivateNetworks;
 using System.Diagnostics;
 using Alnetor.Core.Database.Models.ScreenDefinitions.StandardScreen;
 using System.Diagnostics.Contracts;
+using Alnetor.Core.Enums;
+using Alnetor.Core.Enums.Screens;
 
 namespace Alnetor.Core.Services.Database.Persistance
 {
@@ -184,9 +186,9 @@ namespace Alnetor.Core.Services.Database.Persistance
                         model.IdOnServer = await DatabaseService.GetNextNegativeNumber(model.TableName, "IdOnServer");
 
                         var definedField = model as StandardDefinedField;
-                        // Fields with ScreenType 3 and no GroupDataDataFieldId above zero also get
+                        // Sdf fields with no GroupDataDataFieldId above zero also get
                         // a negative id for that column, drawn from the same table.
-                        if (definedField != null && definedField.ScreenType == 3 && definedField.GroupDataDataFieldId < 1)
+                        if (definedField != null && definedField.ScreenType == (int)ScreenType.Sdf && definedField.GroupDataDataFieldId < 1)
                         {
                             definedField.GroupDataDataFieldId = await DatabaseService.GetNextNegativeNumber(model.TableName, "GroupDataDataFieldId");
                         }
@@ -370,9 +372,9 @@ namespace Alnetor.Core.Services.Database.Persistance
                     {
                         // A SavingsGroup or CycleGroupData moving to SystemStatus 1 on the server
                         // is taken even if the local copy is newer.
-                        if (serverRecord.SystemStatus == 1)
+                        if (serverRecord.SystemStatus == (int)SystemStatuses.Deleted)
                         {
-                            if (localRecords.SystemStatus != 1)
+                            if (localRecords.SystemStatus != (int)SystemStatuses.Deleted)
                             {
                                 setupStatus = true;
                             }
@@ -380,9 +382,9 @@ namespace Alnetor.Core.Services.Database.Persistance
                     }
                     else if (localRecords.GetType() == typeof(CycleGroupData))
                     {
-                        if (serverRecord.SystemStatus == 1)
+                        if (serverRecord.SystemStatus == (int)SystemStatuses.Deleted)
                         {
-                            if (localRecords.SystemStatus != 1)
+                            if (localRecords.SystemStatus != (int)SystemStatuses.Deleted)
                             {
                                 setupStatus = true;
                             }

@@ -8,6 +8,7 @@ using RENNOTIA.Mobile.DatabaseLib.Models;
 using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
 using Alnetor.Core.Services.Database;
 using Alnetor.Core.Services.OnBoarding.Users;
+using Alnetor.Core.Enums;
 
 namespace Alnetor.Core.Services.Synchronization.Download
 {
@@ -64,7 +65,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
                 group.IsSynced = true;
                 // A SystemStatus of 1 is what marks a record as deleted throughout this
                 // conversion.
-                if (group.SystemStatus == 1)
+                if (group.SystemStatus == (int)SystemStatuses.Deleted)
                 {
                     group.IsDeleted = true;
                 }
@@ -83,11 +84,11 @@ namespace Alnetor.Core.Services.Synchronization.Download
                                 dataSet.IsSynced = true;
                                 // A deleted data set marks its whole cycle as deleted too, so one
                                 // deleted data set hides every other data set in that cycle.
-                                if (dataSet.SystemStatus == 1)
+                                if (dataSet.SystemStatus == (int)SystemStatuses.Deleted)
                                 {
                                     dataSet.IsDeleted = true;
                                     cycle.IsDeleted = true;
-                                    cycle.SystemStatus = 1;
+                                    cycle.SystemStatus = (int)SystemStatuses.Deleted;
                                 }
                                 if (dataSet.UdfData != null)
                                 {
@@ -98,7 +99,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
                                         // For UDFs, IsDeleted is copied only when the data set is
                                         // deleted; otherwise the value from the server stays. SDFs
                                         // and NDFs below always copy it.
-                                        if (dataSet.SystemStatus == 1)
+                                        if (dataSet.SystemStatus == (int)SystemStatuses.Deleted)
                                         {
                                             standardDefinedField.IsDeleted = dataSet.IsDeleted;
                                         }

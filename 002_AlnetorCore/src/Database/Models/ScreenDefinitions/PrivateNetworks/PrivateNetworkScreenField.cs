@@ -1,6 +1,7 @@
 using Alnetor.Core.Database.Attributes.ForeignKeys;
 using Alnetor.Core.Extensions;
 using SQLite.Net.Attributes;
+using Alnetor.Core.Enums;
 
 namespace Alnetor.Core.Database.Models.ScreenDefinitions.PrivateNetworks
 {
@@ -48,11 +49,11 @@ namespace Alnetor.Core.Database.Models.ScreenDefinitions.PrivateNetworks
 
                 if(!value)
                 {
-                    SystemStatus = 4;
+                    SystemStatus = (int)SystemStatuses.Approved;
                 }
                 else 
                 {
-                    SystemStatus = 1;
+                    SystemStatus = (int)SystemStatuses.Deleted;
                 }
             }
         }
