@@ -59,13 +59,13 @@ namespace RENNOTIA.Mobile.DatabaseLib.Services.DatesAndTime
             // Convert to dateTime
             var dateTimes = GetLocalTimezoneDateTimeProperties(model);
 
-            foreach (var dateTimeAttribute in dateTimes)
+            foreach (var dateTimeProperty in dateTimes)
             {
                 // The string round trip yields a value of Kind Unspecified, which ToUniversalTime
                 // treats as local. At UTC+2, 12:00 becomes 10:00 UTC. Fractional seconds do not
                 // survive the round trip.
-                var dateTime = DateTime.Parse(dateTimeAttribute.GetValue(model).ToString());
-                dateTimeAttribute.SetValue(model, dateTime.ToUniversalTime());
+                var dateTime = DateTime.Parse(dateTimeProperty.GetValue(model).ToString());
+                dateTimeProperty.SetValue(model, dateTime.ToUniversalTime());
             }
         }
 
@@ -74,14 +74,14 @@ namespace RENNOTIA.Mobile.DatabaseLib.Services.DatesAndTime
             if (properties == null)
                 return;
 
-            foreach (var dateTimeAttribute in properties)
+            foreach (var dateTimeProperty in properties)
             {
-                var dateTime = DateTime.Parse(dateTimeAttribute.GetValue(model).ToString());
+                var dateTime = DateTime.Parse(dateTimeProperty.GetValue(model).ToString());
                 // This relabels the Kind without moving the clock. For example, 14:30 stays 14:30
                 // and is only marked Utc. Milliseconds are dropped.
                 var newDateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day,
                     dateTime.Hour, dateTime.Minute, dateTime.Second, kindOfDateTime);
-                dateTimeAttribute.SetValue(model, newDateTime);
+                dateTimeProperty.SetValue(model, newDateTime);
             }
         }
 
@@ -105,11 +105,11 @@ namespace RENNOTIA.Mobile.DatabaseLib.Services.DatesAndTime
             // Convert to dateTime
             var dateTimes = GetDateTimeProperties(model);
 
-            foreach (var dateTimeAttribute in dateTimes)
+            foreach (var dateTimeProperty in dateTimes)
             {
                 // Every DateTime is read back as UTC, whether or not it had IsUtcDateTime when it
                 // was saved.
-                var dateTime = DateTime.Parse(dateTimeAttribute.GetValue(model).ToString());
+                var dateTime = DateTime.Parse(dateTimeProperty.GetValue(model).ToString());
 
                 // Convert to dateTime zone
                 var updatedTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day,
@@ -117,7 +117,7 @@ namespace RENNOTIA.Mobile.DatabaseLib.Services.DatesAndTime
 
                 // At UTC+2, 10:00 UTC becomes 12:00 with Kind Local.
                 var newDateTimeLocal = TimeZoneInfo.ConvertTime(updatedTime, TimeZoneInfo.Local);
-                dateTimeAttribute.SetValue(model, newDateTimeLocal);
+                dateTimeProperty.SetValue(model, newDateTimeLocal);
             }
 
             model.UtcConvertionsDone = false;

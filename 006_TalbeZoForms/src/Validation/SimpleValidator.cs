@@ -14,7 +14,7 @@ namespace TalbeZo.Forms.Validation
     {
         private List<FormField> _simpleFields;
         private CultureInfo _cultureInfo;
-        public List<Error> Error { get; private set; } = new List<Error>();
+        public List<Error> Errors { get; private set; } = new List<Error>();
         private FormValidationRules _rules;
         /// <summary>
         /// Overwritten on every typed field; an unrecognised type reuses the previous field's
@@ -59,7 +59,7 @@ namespace TalbeZo.Forms.Validation
                 error.Fields = new List<FormField>();
                 error.Fields.Add(field);
                 error.Level = ValidationLevel.Error;
-                this.Error.Add(error);
+                this.Errors.Add(error);
 
                 return false;
             }
@@ -96,7 +96,7 @@ namespace TalbeZo.Forms.Validation
             if (!_isValid && validator != null)
                 foreach (var error in validator.Errors)
                 {
-                    Error.Add(error);
+                    Errors.Add(error);
                 }
 
             return _isValid;

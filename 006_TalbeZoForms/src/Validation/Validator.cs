@@ -44,7 +44,7 @@ namespace TalbeZo.Forms.Validation
             var simpleValidatorResult = simpleValidator.Validate();
             if (!simpleValidatorResult)
             {
-                foreach (var error in simpleValidator.Error)
+                foreach (var error in simpleValidator.Errors)
                 {
                     Errors.Add(error);
                 }
@@ -74,7 +74,7 @@ namespace TalbeZo.Forms.Validation
             var simpleValidatorResult = simpleValidator.Validate();
             if (!simpleValidatorResult)
             {
-                foreach (var error in simpleValidator.Error)
+                foreach (var error in simpleValidator.Errors)
                 {
                     Errors.Add(error);
                 }

@@ -240,7 +240,7 @@ namespace TalbeZo.Vsla.Validations.VslaValidations
             validationObject.BuildValidations(new ValidationRuleMustBeGreaterThanOrEqualTo<T>()
             {
                 ValidationFieldName = validationObject.FieldName,
-                ValidationFormular = DatasetLoansOutstandingGreaterThanOrEqualTo3TimeMembers,
+                ValidationFormular = DatasetLoansOutstandingGreaterThanZeroWhenLoansCounted,
                 CompareFieldNames = new List<string>() { FieldNames.RegisteredMembers, FieldNames.NoOfLoansOutstanding },
                 ValidationError = new Error() { ErrorCode = ErrorCode.Invalid, ErrorMessage = Resources.DatasetLoansOutstandingGreaterThanOrEqualTo3TimeMembers, Seveirity = Seveirity.Error }
             });
@@ -564,7 +564,7 @@ namespace TalbeZo.Vsla.Validations.VslaValidations
         /// <summary>
         /// loans outstanding must be greater than zero when there are outstanding loans
         /// </summary>
-        private bool DatasetLoansOutstandingGreaterThanOrEqualTo3TimeMembers(object value, Dictionary<string, Func<string, object>> compareData, List<string> list)
+        private bool DatasetLoansOutstandingGreaterThanZeroWhenLoansCounted(object value, Dictionary<string, Func<string, object>> compareData, List<string> list)
         {
             float loans_outstanding = float.Parse(value as string);
             float membersNow = float.Parse(compareData[FieldNames.RegisteredMembers](FieldNames.RegisteredMembers).ToString());
