@@ -1,4 +1,4 @@
-// Stand-in for the backend: the minimal API with every call the app makes (see shared/maps/api.md). Every answer
+// Stand-in for the backend: the minimal API with every call the app makes. Every answer
 // is HTTP 200 with a JSON body; failures carry a Result outside 100-199 and a Message. Seed file: --seed <path>,
 // or ALNETOR_SEED, else seed.json beside the server.
 using System;

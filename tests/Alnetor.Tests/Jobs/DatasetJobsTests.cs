@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Alnetor.Tests.Jobs
 {
-    /// <summary>Jobs 11–14 of issue 6: add, view and edit, delete a dataset; the group performance report.</summary>
+    /// <summary>Add, view and edit, delete a dataset; the group performance report.</summary>
     public class DatasetJobsTests
     {
         /// <summary>The new dataset's cycle data.</summary>
@@ -41,7 +41,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J11_AddsADataset_WithItsDynamicScreens_AnErrorBlocksTheSave_AWarningNeedsAcceptAndSave()
+        public void AddsADataset_WithItsDynamicScreens_AnErrorBlocksTheSave_AWarningNeedsAcceptAndSave()
         {
             using var device = new DeviceSession();
             // Umoja picked through the dashboard's search, where Baraka would be listed first
@@ -70,7 +70,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J12_ListsAGroupsDatasets_AndEditsASyncedOne_WithItsMultipleChoiceAnswer_AlsoOnAFreshInstall()
+        public void ListsAGroupsDatasets_AndEditsASyncedOne_WithItsMultipleChoiceAnswer_AlsoOnAFreshInstall()
         {
             using var device = new DeviceSession();
             device.Run(GroupWithDataset(device, "tap dashboardSync").Concat(new[]
@@ -92,7 +92,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J13_DeletesASyncedDataset_TheSyncUploadsTheDelete()
+        public void DeletesASyncedDataset_TheSyncUploadsTheDelete()
         {
             using var device = new DeviceSession();
             device.Run(GroupWithDataset(device, "tap dashboardSync").Concat(new[]
@@ -111,7 +111,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J14_TheGroupPerformanceReport_TakesItsFiguresFromTheLatestDataset()
+        public void TheGroupPerformanceReport_TakesItsFiguresFromTheLatestDataset()
         {
             using var device = new DeviceSession();
             device.Run(GroupWithDataset(device).Concat(new[] { "item lvOptions 1", "tap Button_CycleDataConfirm" })

@@ -42,10 +42,10 @@ namespace Alnetor.Tests.Jobs
 
         public DeviceSession(string seedPath = null)
         {
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            var url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
-            port.Stop();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
             var args = new List<string> { "--urls", url };
             if (seedPath != null)
                 args.AddRange(new[] { "--seed", seedPath });

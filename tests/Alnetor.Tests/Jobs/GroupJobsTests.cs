@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Alnetor.Tests.Jobs
 {
-    /// <summary>Jobs 7–10 of issue 6: list and search groups, register, edit and delete a group.</summary>
+    /// <summary>List and search groups, register, edit and delete a group.</summary>
     public class GroupJobsTests
     {
         /// <summary>Logged in as ann, with the trainers synced down, on the dashboard.</summary>
@@ -21,7 +21,7 @@ namespace Alnetor.Tests.Jobs
         private static readonly string[] NoLocation = { "tap tv_action", "tap Not now" };
 
         [Fact]
-        public void J7_ListsTheGroups_AndSearchesThemByNumberAndName()
+        public void ListsTheGroups_AndSearchesThemByNumberAndName()
         {
             using var device = new DeviceSession();
             device.Run(Start(device).Concat(AddGroup("Umoja")).Concat(NoLocation).Concat(AddGroup("Baraka")).Concat(NoLocation)
@@ -40,7 +40,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J8_RegistersGroups_WithATypedLocationAndAGpsFix_AndRefusesOneWithoutName()
+        public void RegistersGroups_WithATypedLocationAndAGpsFix_AndRefusesOneWithoutName()
         {
             using var device = new DeviceSession();
             device.Run(Start(device).Concat(AddGroup("", "type locationLatitudeEditText 1", "type locationLatitudeFractionEditText 2345",
@@ -62,7 +62,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J9_EditsAGroupsNameMembersDateAndLocation()
+        public void EditsAGroupsNameMembersDateAndLocation()
         {
             using var device = new DeviceSession();
             device.Run(Start(device).Concat(AddGroup("Umoja")).Concat(NoLocation).Concat(new[]
@@ -84,7 +84,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J10_DeletesAnUnsyncedGroup_ASyncedOneOffersNoDelete()
+        public void DeletesAnUnsyncedGroup_ASyncedOneOffersNoDelete()
         {
             using var device = new DeviceSession();
             device.Run(Start(device).Concat(AddGroup("Umoja")).Concat(NoLocation).Concat(AddGroup("Baraka")).Concat(NoLocation)

@@ -6,13 +6,13 @@ using Xunit;
 
 namespace Alnetor.Tests.Jobs
 {
-    /// <summary>Jobs 1–6 of issue 6: language, information systems, login, trainer profiles.</summary>
+    /// <summary>Language, information systems, login, trainer profiles.</summary>
     public class OnboardingJobsTests
     {
         private static int SessionTrainer => Mvx.Resolve<ISessionProvider>().UserSession.TrainerId;
 
         [Fact]
-        public void J1_FirstLaunchAsksTheLanguage_ThenLoginInIt_LaterStartsGoStraightToLogin()
+        public void FirstLaunchAsksTheLanguage_ThenLoginInIt_LaterStartsGoStraightToLogin()
         {
             using var device = new DeviceSession();
             device.Run("check radFr", "tap btnConfirm");
@@ -26,7 +26,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J2_LanguageChangedFromTheDashboard()
+        public void LanguageChangedFromTheDashboard()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Concat(new[] { "tap dashboardLanguage", "tap txtViewLang", "check radSw", "tap btnConfirm" }).ToArray());
@@ -37,7 +37,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J3_InformationSystemsRefreshedAndOnePicked()
+        public void InformationSystemsRefreshedAndOnePicked()
         {
             using var device = new DeviceSession();
             device.Run("tap btnConfirm", "tap refreshMisButton", "item misListView 1");
@@ -46,7 +46,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J4_WrongPasswordShowsTheServersMessage_OnlineLogin_ThenOfflineLogin()
+        public void WrongPasswordShowsTheServersMessage_OnlineLogin_ThenOfflineLogin()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann", password: "wrong"));
@@ -63,7 +63,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J5_ProfilePickedAtLogin_UserWithoutProfileSeesTheMessageAndLogsOut()
+        public void ProfilePickedAtLogin_UserWithoutProfileSeesTheMessageAndLogsOut()
         {
             using var device = new DeviceSession();
             // the user leaves the app on the profile's confirmation and comes back to it
@@ -82,7 +82,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J6_ProfileSwitchedFromTheDashboard()
+        public void ProfileSwitchedFromTheDashboard()
         {
             using var device = new DeviceSession();
             // the profiles to switch to come with a sync

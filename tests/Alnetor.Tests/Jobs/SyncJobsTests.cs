@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Alnetor.Tests.Jobs
 {
-    /// <summary>Jobs 15–20 of issue 6: sync up and down, its warnings and errors, the group download, the version check,
+    /// <summary>Sync up and down, its warnings and errors, the group download, the version check,
     /// the privacy policy and the about box.</summary>
     public class SyncJobsTests
     {
@@ -31,7 +31,7 @@ namespace Alnetor.Tests.Jobs
         };
 
         [Fact]
-        public void J15_SyncUploadsTheNewGroupAndDataset_TheyTakeTheServerIds_AndComeBackOnAFreshInstall_OfflineItSaysSo()
+        public void SyncUploadsTheNewGroupAndDataset_TheyTakeTheServerIds_AndComeBackOnAFreshInstall_OfflineItSaysSo()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Concat(new[] { "tap dashboardSync", "network off", "tap dashboardSync", "tap OK", "network on" })
@@ -51,7 +51,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J16_ShowsTheSyncErrorsOfEachRecordTheServerRefused()
+        public void ShowsTheSyncErrorsOfEachRecordTheServerRefused()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Append("tap dashboardSync").Concat(NewGroup("Umoja", "Not now")).Concat(NewGroup("Umoja", "Not now"))
@@ -66,7 +66,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J17_DownloadsTheGroupsFromTheGroupList_IntoTheOpenList()
+        public void DownloadsTheGroupsFromTheGroupList_IntoTheOpenList()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Append("tap dashboardSync").Concat(NewGroup("Umoja", "Not now")).Append("tap dashboardSync").ToArray());
@@ -79,7 +79,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J18_VersionFlag3BlocksTheSyncWithTheServersMessage_UpdateOpensTheStorePage()
+        public void VersionFlag3BlocksTheSyncWithTheServersMessage_UpdateOpensTheStorePage()
         {
             var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
             seed["versioning"]["default"] = new JsonObject { ["flag"] = 3, ["message"] = "Please update the app." };
@@ -95,7 +95,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J19_ShowsThePrivacyPolicy()
+        public void ShowsThePrivacyPolicy()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Append("tap dashboardPrivacy").ToArray());
@@ -104,7 +104,7 @@ namespace Alnetor.Tests.Jobs
         }
 
         [Fact]
-        public void J20_ShowsTheAboutBoxWithTheAppAndCoreVersions_AndWhenItWasBuilt()
+        public void ShowsTheAboutBoxWithTheAppAndCoreVersions_AndWhenItWasBuilt()
         {
             using var device = new DeviceSession();
             device.Run(device.Login("ann").Append("tap dashboardAbout").ToArray());
