@@ -3,7 +3,8 @@ using System;
 namespace Alnetor.Core.UiTemplates.Alert
 {
     /// <summary>
-    /// State of an alert the view binds to; the callback receives the clicked button index.
+    /// State of an alert the view binds to.
+    /// The callback receives the index of the clicked button in AlertButtons.
     /// </summary>
     public interface IAlertDialog
     {

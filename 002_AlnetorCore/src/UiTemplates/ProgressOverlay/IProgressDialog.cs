@@ -18,7 +18,7 @@ namespace Alnetor.Core.UiTemplates.ProgressOverlay
         bool ProgressVisible { get; set; }
 
         /// <summary>
-        /// Run by the view once the overlay has been hidden.
+        /// ProgressHiddenCallback runs after the overlay is hidden.
         /// </summary>
         Action ProgressHiddenCallback { get; set; }
 

@@ -10,6 +10,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
     /// The service must save any downloaded data to the local database.
     /// The service must report any errors to the caller.
     /// The service must report success (without error) to the caller.
+    /// Each method downloads one category of reference or group data.
     /// </summary>
     public interface IDownloadService
     {
