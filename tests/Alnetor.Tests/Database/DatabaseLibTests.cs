@@ -20,7 +20,7 @@ namespace Alnetor.Tests.Database
         public int Flag { get; set; }
     }
 
-    // Overrides Id as 002's DbModelsBase does: the key must survive the override.
+    // Overrides Id as Alnetor.Core's DbModelsBase does: the key must survive the override.
     public class Meeting : ModelBase
     {
         public override Guid Id { get; set; }
@@ -63,7 +63,7 @@ namespace Alnetor.Tests.Database
             foreach (var (name, number, flag) in new[] { ("Alpha", 0, 0), ("beta", 0, 1), ("gamma", 3, 1), ("delta", 0, 1) })
                 await DataAccess.Instance.SaveAsync(new Item { Name = name, Number = number, Flag = flag });
 
-            // the shape of 002's unsynced filter: (a AND b) OR (c AND d AND e > x), in an outer bracket
+            // the shape of Alnetor.Core's unsynced filter: (a AND b) OR (c AND d AND e > x), in an outer bracket
             var bracketed = CriteriaBuilder.New().Add("Name", "delta", ConjunctionsEnum.And, Operators.NotEquals)
                 .OpenBracket()
                     .OpenBracket(ConjunctionsEnum.None).Add("Flag", 0).Add("Number", 0).CloseBracket()
