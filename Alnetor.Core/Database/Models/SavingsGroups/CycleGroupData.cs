@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using RENNOTIA.Mobile.DatabaseLib.Attributes;
 using Alnetor.Core.Database.Attributes;
@@ -85,6 +86,11 @@ namespace Alnetor.Core.Database.Models.SavingsGroups
             get { return _privateNetworks; }
             set
             {
+                // The fields the previous networks added are taken out first, so a new assignment
+                // replaces them rather than adding them a second time.
+                if (NdfData != null && _privateNetworks != null)
+                    NdfData.RemoveAll(field => _privateNetworks.Any(network => network.networkDefinedFields.Contains(field)));
+
                 _privateNetworks = value;
 
                 // NdfData is created on first use, so callers can read it after assigning any
@@ -92,9 +98,9 @@ namespace Alnetor.Core.Database.Models.SavingsGroups
                 if (NdfData == null)
                     NdfData = new List<NetworkDefinedFields>();
 
-                // Each assignment adds every network's fields to NdfData and keeps what is already
-                // there. An empty or null list adds nothing. A network whose field list is null
-                // makes AddRange throw.
+                // Each assignment adds every network's fields to NdfData and keeps the fields that
+                // did not come from networks. An empty or null list adds nothing. A network whose
+                // field list is null makes AddRange throw.
                 if (_privateNetworks != null && _privateNetworks.Count > 0)
                 {
                     foreach (var network in _privateNetworks)
