@@ -12,10 +12,7 @@ namespace Alnetor.Core.Services.OnBoarding
     /// </summary>
     internal interface IMisService
     {
-        /// <summary>
-        /// Despite its name this returns void, so callers cannot await it.
-        /// </summary>
-        void SaveAsync(string institutionName, int idOnServer);
+        Task SaveAsync(string institutionName, int idOnServer);
 
         /// <summary>
         /// Takes a long even though SaveAsync stores an int id.

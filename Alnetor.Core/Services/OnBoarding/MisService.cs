@@ -19,11 +19,7 @@ namespace Alnetor.Core.Services.OnBoarding
 {
     internal class MisService : ServicesBase, IMisService
     {
-        /// <summary>
-        /// async void: callers cannot await this or observe a failed save, so the record may not be
-        /// stored when the method returns.
-        /// </summary>
-        public async void SaveAsync(string institutionName, int idOnServer)
+        public async Task SaveAsync(string institutionName, int idOnServer)
         {
             var mis = new Mis
             {
