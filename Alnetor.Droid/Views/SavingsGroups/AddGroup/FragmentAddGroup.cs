@@ -399,19 +399,19 @@ namespace Alnetor.Droid.Views.SavingsGroups.AddGroup
                             // class, so they must stay equal to the names the view model uses.
                             if (field.Name == GroupName)
                             {
-                                _groupName.SetBackgroundResource(Resource.Drawable.validation_green_outline);
+                                _groupName.SetBackgroundResource(Resource.Drawable.error_main_edittextview_material);
                             }
                             else if (field.Name == SelectedTrainerId)
                             {
-                                _groupTrainedBy.SetBackgroundResource(Resource.Drawable.validation_green_outline);
+                                _groupTrainedBy.SetBackgroundResource(Resource.Drawable.error_main_edittextview_material);
                             }
                             else if (field.Name == DateFirstTrained)
                             {
-                                _dateOfTraining.SetBackgroundResource(Resource.Drawable.validation_green_outline);
+                                _dateOfTraining.SetBackgroundResource(Resource.Drawable.error_main_edittextview_material);
                             }
                             else if (field.Name == MemberAtCreation)
                             {
-                                _noOfMember.SetBackgroundResource(Resource.Drawable.validation_green_outline);
+                                _noOfMember.SetBackgroundResource(Resource.Drawable.error_main_edittextview_material);
                             }
                         }
                     }
