@@ -226,7 +226,8 @@ namespace Alnetor.Server
             levelId = user.LevelId,
             trainerId,
             isTrainerFromRemote = false,
-            projectId = user.ProjectId
+            projectId = user.ProjectId,
+            misUserCreatedAt = user.MisUserCreatedAt
         };
 
         private List<Group> GroupsOf(SeedUser user) =>

@@ -1,5 +1,6 @@
 // Stand-in for the backend: the records it reads from the seed file and from the app's uploads, in the
 // shape the app sends them and reads them back (request keys match case-insensitively, answers are camelCase).
+using System;
 using System.Collections.Generic;
 
 namespace Alnetor.Server
@@ -24,6 +25,7 @@ namespace Alnetor.Server
         public bool ShowGoogleMap { get; set; }
         public bool ShowHoverText { get; set; }
         public List<int> TrainerIds { get; set; } = new List<int>();
+        public DateTime MisUserCreatedAt { get; set; }
     }
 
     public class Group

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Linq;
 using Alnetor.Core.Services.OnBoarding.Users;
@@ -54,6 +55,8 @@ namespace Alnetor.Tests.Jobs
 
             device.Run(device.Login("ann"));
             Assert.Contains("== DashboardView", device.Last);
+            // the user's creation date the server sends is kept
+            Assert.Equal(new DateTime(2019, 1, 10, 8, 0, 0).Ticks.ToString(), device.Query("SELECT ServerCreatedDate FROM User"));
 
             var offline = device.Run("network off", "tap refreshMisButton", "item misListView 0", "tap OK",
                 "type misLoginUsername ann", "type misLoginPassword ann-pass", "tap misBtnLogin");

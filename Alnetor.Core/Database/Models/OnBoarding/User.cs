@@ -20,9 +20,14 @@ namespace Alnetor.Core.Database.Models.OnBoarding
         public int LevelId { get; set; }
 
         /// <summary>
-        /// The server sends its creation date as "misUserCreatedAt".
+        /// The server sends its creation date as "misUserCreatedAt". An override keeps the base
+        /// property's JsonIgnore, so the date is read through this setter; it is nullable, as the
+        /// date conversions before a save read every DateTime property.
         /// </summary>
         [JsonProperty("misUserCreatedAt")]
+        [Ignore]
+        private DateTime? MisUserCreatedAt { set { ServerCreatedDate = value ?? default(DateTime); } }
+
         public override DateTime ServerCreatedDate { get; set; }
 
         public override int IdOnServer { get; set; }
