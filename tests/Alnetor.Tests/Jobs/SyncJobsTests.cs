@@ -43,6 +43,7 @@ namespace Alnetor.Tests.Jobs
                                   + "||d.IsSynced||'|'||d.RegisteredWomen||'|'||s.Value FROM SavingsGroup g JOIN Cycle c ON c.GroupId = g.IdOnServer"
                                   + " JOIN CycleGroupData d ON d.CycleId = c.IdOnServer JOIN StandardDefinedField s ON s.GroupDataId = d.IdOnServer";
             Assert.Equal("Umoja|111111|12|Under the tree", device.Query(Stored));
+            Assert.Contains("Village Agents", device.Query("SELECT SerializedValue FROM AppDictionary WHERE DictionaryType = 'TrainerJobTitle'"));
 
             device.Reinstall();
             device.Run(device.Login("ann").Concat(new[] { "tap dashboardSync", "tap dashboardGroupList" }).ToArray());

@@ -47,7 +47,7 @@ namespace Alnetor.Core.Services.Synchronization.Download
                         Create("LanguageSetting", downloadDto.LanguageSettings),
                         Create("GroupStatus", downloadDto.GroupStatuses),
                         Create("MemberOfficialStatus", downloadDto.MemberOfficialStatuses),
-                        Create("TrainerJobTitle", downloadDto.TrainerTypes),
+                        Create("TrainerJobTitle", downloadDto.TrainerJobTitles),
                         Create("SystemStatus", downloadDto.SystemStatuses),
                         Create("TrainerType", downloadDto.TrainerTypes),
                         Create("Translation", downloadDto.Translations),
