@@ -719,10 +719,10 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
         }
 
         /// <summary>
-        /// Deletion is a soft delete. The owning cycle and the dataset are flagged with
-        /// SystemStatus 1 and IsDeleted, then the cycle is saved together with the group through
-        /// the nested saver as a local change, so the next sync uploads it. This requires
-        /// SelectedDataset, Cycles and SavingsGroup from an earlier GetDatasets.
+        /// Deletion is a soft delete. The dataset, and its owning cycle when it holds no other
+        /// dataset, are flagged with SystemStatus 1 and IsDeleted, then the cycle is saved together
+        /// with the group through the nested saver as a local change, so the next sync uploads it.
+        /// This requires SelectedDataset, Cycles and SavingsGroup from an earlier GetDatasets.
         /// </summary>
         public async Task DeleteDataset()
         {
@@ -733,9 +733,12 @@ namespace Alnetor.Core.ViewModels.SavingsGroups
 
                 var cycle = Cycles.Find(x => x.IdOnServer == SelectedDataset.CycleId);
 
-                // The whole owning cycle is also flagged as deleted, not only the dataset.
-                cycle.SystemStatus = (int)SystemStatuses.Deleted;
-                cycle.IsDeleted = true;
+                // The owning cycle is also flagged as deleted when no other dataset of it is left.
+                if (cycle.GroupData.All(dataset => dataset == SelectedDataset || dataset.IsDeleted))
+                {
+                    cycle.SystemStatus = (int)SystemStatuses.Deleted;
+                    cycle.IsDeleted = true;
+                }
 
                 var cycles = new List<Cycle>() { cycle };
 

@@ -14,6 +14,7 @@ using Alnetor.Core.Services.Validation;
 using Alnetor.Core.Enums;
 using Alnetor.Core.ViewModels.DatasetManipulation;
 using Alnetor.Core.ViewModels.DatasetManipulation.Contents;
+using Alnetor.Core.ViewModels.SavingsGroups;
 using MvvmCross.Platform;
 using RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying;
 using TalbeZo.Forms;
@@ -120,6 +121,28 @@ namespace Alnetor.Tests.Core
             while ((saved = await Mvx.Resolve<IDatabaseService>().GetManyAsync<CycleGroupData>(RENNOTIA.Mobile.DatabaseLib.Services.Database.Querying.CriteriaBuilder.New())).Count == 0 && DateTime.Now < until)
                 await Task.Delay(50);
             return saved;
+        }
+
+        [Fact]
+        public async Task Deleting_one_dataset_of_a_cycle_keeps_the_cycle_and_its_other_dataset()
+        {
+            var db = Mvx.Resolve<IDatabaseService>();
+            await Mvx.Resolve<ISavingsGroupService>().SaveAsync(new SavingsGroup { GroupName = "Tumaini", GroupNo = 7, IdOnServer = 7 }, true);
+            await db.SaveAsync(new Cycle { IdOnServer = 20, GroupId = 7, DateSavingsStarted = new DateTime(2024, 1, 1) });
+            await db.SaveAsync(new CycleGroupData { IdOnServer = 30, CycleId = 20, CollectionDate = new DateTime(2024, 3, 1) });
+            await db.SaveAsync(new CycleGroupData { IdOnServer = 31, CycleId = 20, CollectionDate = new DateTime(2024, 7, 1) });
+            var list = (SavingsGroupListingViewModel)Mvx.IocConstruct(typeof(SavingsGroupListingViewModel));
+            list.SuppressViewDatasetNavigation = true;
+            list.SelectedGroupListItem = new List<object> { "7", "Tumaini" };
+            list.SelectedMenuItem = MenuItem.ViewDataset;
+            for (var until = DateTime.Now.AddSeconds(10); !list.StartViewDatasetNavigation && DateTime.Now < until;)
+                await Task.Delay(50);
+
+            list.SelectedDataset = list.Datasets.Single(d => d.IdOnServer == 30);
+            await list.DeleteDataset();
+
+            Assert.Equal(new[] { 20 }, (await db.GetManyAsync<Cycle>(CriteriaBuilder.New(), DatabaseQueryFlags.NotDeleted)).Select(c => c.IdOnServer));
+            Assert.Equal(new[] { 31 }, (await db.GetManyAsync<CycleGroupData>(CriteriaBuilder.New(), DatabaseQueryFlags.NotDeleted)).Select(d => d.IdOnServer));
         }
 
         [Fact]
