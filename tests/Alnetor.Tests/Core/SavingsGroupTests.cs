@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Alnetor.Core.Database.Models.OnBoarding;
 using Alnetor.Core.Database.Models.SavingsGroups;
+using Alnetor.Core.Services.Database;
 using Alnetor.Core.DataTransferObjects.Onboarding;
 using Alnetor.Core.Services.Api;
 using Alnetor.Core.Services.OnBoarding.Users;
@@ -59,15 +61,18 @@ namespace Alnetor.Tests.Core
         }
     
         [Fact]
-        public async Task A_group_download_the_server_refuses_keeps_the_local_groups()
+        public async Task A_download_the_server_refuses_keeps_the_local_groups_and_reference_lists()
         {
-            // a signed-in user's groups, which a download replaces
+            // a signed-in user's groups and reference lists, which a download replaces
             Mvx.Resolve<ISessionProvider>().UserSession = new Session { LocalUserId = Guid.NewGuid(), ProjectId = 11 };
             await Groups.SaveAsync(new SavingsGroup { GroupName = "Upendo", IdOnServer = -1 });
+            await Mvx.Resolve<IDatabaseService>().SaveAsync(new AppDictionary { DictionaryType = "Gender", SerializedValue = "[{\"Id\":1,\"Name\":\"Male\"}]" });
             Mvx.RegisterSingleton<IApiService>(new RefusingServer());
 
             await Assert.ThrowsAsync<DownloadServiceException>(() => Mvx.Resolve<IDownloadService>().GroupsDownload());
             Assert.Equal(new[] { "Upendo" }, (await Groups.GetAllProjectGroupsAsync()).Select(g => g.GroupName));
+            await Assert.ThrowsAsync<DownloadServiceException>(() => Mvx.Resolve<IDownloadService>().AppDictionariesDownload());
+            Assert.Equal(new[] { "Gender" }, (await Mvx.Resolve<IDatabaseService>().GetAllAsync<AppDictionary>()).Select(d => d.DictionaryType));
         }
 
         /// <summary>The server's answer to a session it no longer knows.</summary>

@@ -30,7 +30,10 @@ namespace Alnetor.Core.Services.Synchronization.Download
 
         public async Task<AppDictionariesDto> Download()
         {
-            return await Download(null).ConfigureAwait(false);
+            var response = await Download(null).ConfigureAwait(false);
+            // Any result code other than 100 is treated as a failed fetch, so the stored lists stay.
+            if (response.Result != 100) throw new DownloadServiceException(DownloadServiceException.ExceptionType.Download, "App dictionaries fetch failed");
+            return response;
         }
 
         public async Task<List<AppDictionary>> ConvertResult(AppDictionariesDto downloadDto)
